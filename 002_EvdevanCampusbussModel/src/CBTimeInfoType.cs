@@ -1,0 +1,7 @@
+namespace Evdevan.Campusbuss.Model
+{
+    public enum CBTimeInfoType
+    {
+        Scheduled, Estimated, Unknown
+    }
+}

@@ -1,0 +1,7 @@
+namespace Evdevan.Ostgo.Model
+{
+    public class OstgoDepartureDeviation
+    {
+        public string Message { get; set; }
+    }
+}

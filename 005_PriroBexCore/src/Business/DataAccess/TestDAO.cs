@@ -1,0 +1,9 @@
+namespace PriroBex.Core.Business.DataAccess
+{
+    public class TestDAO
+    {
+        public TestDAO()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace PriroBex.Core.Dependencies
+{
+	public interface ILocalizationService
+	{
+		CultureInfo GetCurrentCultureInfo();
+	}
+}

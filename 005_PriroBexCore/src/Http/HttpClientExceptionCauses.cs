@@ -1,0 +1,13 @@
+namespace PriroBex.Core.Http
+{
+    public enum HttpClientExceptionCauses
+    {
+        ConnectionLost,
+        Error_401_Unauthorized,
+        Timeout,
+        Cancelled,
+        OutdatedApp,
+        Unknown,
+        UnexpectedHttpError
+    }
+}

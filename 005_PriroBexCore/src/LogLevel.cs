@@ -1,0 +1,12 @@
+namespace PriroBex.Core
+{
+	public enum LogLevel
+	{
+		DEBUG,
+		INFO,
+		WARN,
+		ERROR,
+		FATAL,
+		NONE
+	}
+}

@@ -1,0 +1,26 @@
+namespace PriroBex.Core.Model
+{
+    public enum CalEventStatus
+    {
+        Past,
+        Ongoing,
+        Future,
+        Unknown
+    }
+
+    public enum CampusbussAreas
+    {
+        NorrkopingVasterTull,
+        NorrkopingSoderTull,
+        NorrkopingHultet,
+        NorrkopingSkalvsGard,
+        Linkoping,
+        Valla,
+        US,
+        VTI,
+        Vallfarten,
+        Universitet,
+        Mjardevi,
+        Unknown
+    }
+}

@@ -1,0 +1,10 @@
+namespace PriroBex.Core.Model
+{
+    public enum GeoCampusName
+    {
+        Valla,
+        US,
+        Norrkoping,
+        None
+    }
+}

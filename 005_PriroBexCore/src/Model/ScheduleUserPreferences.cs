@@ -1,0 +1,7 @@
+namespace PriroBex.Core.Model
+{
+	public class ScheduleUserPreferences
+	{
+		public string ScheduleUrl { get; set; }
+	}
+}

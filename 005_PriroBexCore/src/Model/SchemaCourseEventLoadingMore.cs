@@ -1,0 +1,9 @@
+namespace PriroBex.Core.Model
+{
+	public class SchemaCourseEventLoadingMore : SchemaCourseEventInternSpecial
+	{
+		public SchemaCourseEventLoadingMore ()
+		{
+		}
+	}
+}

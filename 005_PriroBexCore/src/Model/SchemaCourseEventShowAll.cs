@@ -1,0 +1,9 @@
+namespace PriroBex.Core.Model
+{
+	public class SchemaCourseEventShowAll : SchemaCourseEventWithGroups
+	{
+		public SchemaCourseEventShowAll () : base ()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace PriroBex.Core.Model
+{
+    public class TALEventInternSpecial : TALEventMetadata
+    {
+        public TALEventInternSpecial ()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PriroBex.Core.Model
+{
+    public class TALEventLoadingMore : TALEventInternSpecial
+    {
+        public TALEventLoadingMore ()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace PriroBex.Core.Presentation.CustomViews
+{
+    public class ClickableListButton : Button
+    {
+        public ClickableListButton ()
+        {
+        }
+    }
+}

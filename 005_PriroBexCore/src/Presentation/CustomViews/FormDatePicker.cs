@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace PriroBex.Core.Presentation.CustomViews
+{
+    public class FormDatePicker : DatePicker
+    {
+        public FormDatePicker ()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+namespace PriroBex.Core.Presentation.CustomViews
+{
+    public class FormEntry : Entry
+    {
+
+    }
+}

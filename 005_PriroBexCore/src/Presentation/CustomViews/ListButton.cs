@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace PriroBex.Core.Presentation.CustomViews
+{
+    public class ListButton : Button
+    {
+
+
+        public ListButton ()
+        {
+
+        }
+    }
+}

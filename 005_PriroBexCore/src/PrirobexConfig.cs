@@ -1,0 +1,8 @@
+namespace PriroBex.Core
+{
+    using PriroBex.Core.Conf;
+
+    public class PrirobexConfig : PriroBexProdConf
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace PriroBex.Core.Service
+{
+    public class FakeDataService
+    {
+        public FakeDataService()
+        {
+        }
+    }
+}

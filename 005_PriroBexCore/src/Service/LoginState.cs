@@ -1,0 +1,11 @@
+namespace PriroBex.Core.Service
+{
+    public enum LoginState
+    {
+        Unknown,
+        Failed,
+        NotLoggedIn,
+        RenewLogonToken,
+        LoggedIn
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PriroBex.Core.Util
+{
+    public static class StringUtil
+    {
+        public static bool ListEquals(List<string> list1, List<string> list2)
+        {
+            if ((list1 == null || list1.Count == 0) && (list2 == null || list2.Count == 0))
+            {
+                return true;
+            }
+
+            if (list1 == null || list1.Count == 0 || list2 == null || list2.Count == 0)
+            {
+                return false;
+            }
+            
+            return list1.All(list2.Contains) && list1.Count == list2.Count;
+        }
+    }
+}

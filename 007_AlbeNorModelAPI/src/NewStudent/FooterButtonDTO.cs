@@ -1,0 +1,8 @@
+namespace AlbeNor.Model.API.NewStudent
+{
+    public class FooterButtonDTO
+    {
+        public LocalizedStringDTO Title { get; set; }
+        public LocalizedStringDTO Link { get; set; }
+    }
+}

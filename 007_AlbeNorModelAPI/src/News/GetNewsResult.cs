@@ -1,0 +1,7 @@
+namespace AlbeNor.Model.API.News
+{
+    public class GetNewsResult
+    {
+        public GetNewsResultCode ResultCode { get; set; }
+    }
+}

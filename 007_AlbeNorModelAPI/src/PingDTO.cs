@@ -1,0 +1,9 @@
+using System;
+
+namespace AlbeNor.Model.API
+{
+    public class PingDTO
+    {
+        public Boolean Success { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlbeNor.Model.API.Schema
+{
+    public class SBGetScheduleUrlResponse
+    {
+        public string ScheduleUrl { get; set; }
+    }
+}

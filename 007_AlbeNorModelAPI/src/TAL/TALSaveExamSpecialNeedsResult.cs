@@ -1,0 +1,8 @@
+namespace AlbeNor.Model.API.TAL
+{
+    public class TALSaveExamSpecialNeedsResult
+    {
+
+        public TALSaveExamSpecialNeedsResultCode SaveExamSpecialNeedsResultCode { get; set; }
+    }
+}

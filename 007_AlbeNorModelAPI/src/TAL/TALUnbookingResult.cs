@@ -1,0 +1,7 @@
+namespace AlbeNor.Model.API.TAL
+{
+    public class TALUnbookingResult
+    {
+        public TALUnbookingResultCode UnbookingResultCode { get; set; }
+    }
+}
