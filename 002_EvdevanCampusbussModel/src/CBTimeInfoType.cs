@@ -2,6 +2,7 @@ namespace Evdevan.Campusbuss.Model
 {
     public enum CBTimeInfoType
     {
-        Scheduled, Estimated, Unknown
+        Scheduled, Estimated, Unknown,
+        PLANNED = Scheduled, REALTIME = Estimated, UNKNOWN = Unknown
     }
 }

@@ -1,12 +1,8 @@
 using System;
 using PriroBex.Core.Service;
 using System.Threading.Tasks;
-using PriroBex.Core.Client;
 using Xamarin.Forms;
 using PriroBex.Core.Presentation;
-using Evdevan.Maps;
-using Evdevan.Maps.Xamarin.Forms;
-using PriroBex.Core.ViewModel;
 using PriroBex.Core.Util;
 using PriroBex.Core.Conf;
 using Microsoft.AppCenter;

@@ -11,7 +11,6 @@ using System.IO;
 using Xamarin.Forms;
 
 using PriroBex.Core.Dependencies;
-using PriroBex.Core.ViewModel;
 
 namespace PriroBex.Core.Conf
 {

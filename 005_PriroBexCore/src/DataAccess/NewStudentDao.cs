@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 
 using Evdevan.Campusbuss.Client;
-using AlbeNor.Model.API.Calendar;
 using Xamarin.Forms;
 using System.Net.Http;
 using PriroBex.Core.Dependencies;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using PriroBex.Core.Dependencies;
-using PriroBex.Core.Stores;
 using PriroBex.Core.Model;
 using Newtonsoft.Json;
 using Evdevan.Campusbuss.Client;

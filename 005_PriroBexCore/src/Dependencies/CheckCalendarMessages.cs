@@ -1,4 +1,3 @@
-using PriroBex.Core.Resources;
 
 namespace PriroBex.Core.Dependencies
 {

@@ -1,4 +1,3 @@
-using PriroBex.Core.Resx;
 
 namespace PriroBex.Core.Model
 {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using PriroBex.Core.Controller;
 using PriroBex.Core.Dependencies;
 using PriroBex.Core.Http;
 using PriroBex.Core.Model;

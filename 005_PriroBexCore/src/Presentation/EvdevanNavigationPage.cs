@@ -1,11 +1,6 @@
 using Xamarin.Forms;
-using PriroBex.Core.Presentation.Cells;
-using PriroBex.Core.Presentation.DataTemplates;
-using PriroBex.Core.Presentation.Pages;
 using PriroBex.Core.Model;
-using PriroBex.Core.Presentation.Pages.MasterPages;
 using PriroBex.Core.Util;
-using PriroBex.Core.Presentation.Toolbar;
 
 namespace PriroBex.Core.Presentation
 {

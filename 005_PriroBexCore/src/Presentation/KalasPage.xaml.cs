@@ -4,7 +4,6 @@ using System.Net;
 using System.Threading.Tasks;
 using PriroBex.Core;
 using PriroBex.Core.Dependencies;
-using PriroBex.Core.Mediators;
 using PriroBex.Core.Presentation.CustomViews;
 using PriroBex.Core.Service;
 using PriroBex.Core.Util;

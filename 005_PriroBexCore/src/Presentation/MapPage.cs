@@ -1,7 +1,5 @@
 using PriroBex.Core.Model;
 using PriroBex.Core.Presentation.Maps;
-using PriroBex.Core.Presentation.Utils;
-using PriroBex.Core.Resources;
 using PriroBex.Core.Service;
 using PriroBex.Core.Util;
 using Microsoft.AppCenter.Crashes;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using PriroBex.Core.UserControls;
 using PriroBex.Core.Service;
 using PriroBex.Core.Util;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using System;
-using PriroBex.Core.Localization;
 using PriroBex.Core.Service;
 using Xamarin.Forms;
 

@@ -6,8 +6,6 @@ using PriroBex.Core.Model;
 using PriroBex.Core.Util;
 using PriroBex.Core.Http;
 using PriroBex.Core.Service;
-using PriroBex.Presentation.Pages;
-using PriroBex.Core.Tracking;
 
 namespace PriroBex.Core.Presentation
 {

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 
 using PriroBex.Core.Model;
 using PriroBex.Core.Service;
-using PriroBex.Core.Tracking;
 using System.Threading.Tasks;
 using PriroBex.Core.Http;
 using PriroBex.Core.Presentation.Schema;

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 using PriroBex.Core.Util;
 using Acr.UserDialogs;
 using PriroBex.Core.Http;
-using PriroBex.Core.Util.Logging;
 using PriroBex.Core.Service;
 using PriroBex.Core.Model;
 

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using PriroBex.Core.Http;
-using PriroBex.Core.Localization;
 using PriroBex.Core.Model;
 using PriroBex.Core.Service;
 using PriroBex.Core.Util;

@@ -1,7 +1,6 @@
 using PriroBex.Core.Dependencies;
 using PriroBex.Core.Model;
 using PriroBex.Core.Service;
-using PriroBex.Core.Service.SchemaService;
 using PriroBex.Core.Util;
 
 using System.Collections.Generic;

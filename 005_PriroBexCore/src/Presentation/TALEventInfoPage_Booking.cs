@@ -8,7 +8,6 @@ using PriroBex.Core.Model;
 using PriroBex.Core.Service;
 using PriroBex.Core.Util;
 using PriroBex.Core.Presentation;
-using PriroBex.Core.Logic;
 using PriroBex.Core.Dependencies;
 using PriroBex.Core.Http;
 using AlbeNor.Model.API;

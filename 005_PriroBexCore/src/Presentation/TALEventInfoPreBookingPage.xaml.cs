@@ -1,13 +1,11 @@
 using System;
 using Xamarin.Forms;
 
-using PriroBex.Core.Service.Data;
 
 using PriroBex.Core.Util;
 
 using PriroBex.Core.Dependencies;
 
-using PriroBex.Core.Service.GUI.DynamicLayout;
 using PriroBex.Core.Model;
 using PriroBex.Core.Service;
 using System.Threading.Tasks;

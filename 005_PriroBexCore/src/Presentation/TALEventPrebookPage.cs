@@ -12,9 +12,7 @@ using PriroBex.Core.Service;
 
 using PriroBex.Core.Util;
 
-using PriroBex.Core.Service.GUI.Dialog;
 
-using PriroBex.Core.Service.GUI.DynamicLayout;
 
 using PriroBex.Core.Model;
 

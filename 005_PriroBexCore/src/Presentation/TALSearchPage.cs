@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using PriroBex.Core.Model;
 using PriroBex.Core.Presentation.CustomViews;
-using PriroBex.Core.Presentation.Navigation;
 using PriroBex.Core.Service;
-using PriroBex.Core.Utility;
 using Xamarin.Forms;
 
 namespace PriroBex.Core.Presentation

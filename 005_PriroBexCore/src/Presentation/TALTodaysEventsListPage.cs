@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using PriroBex.Core.UserControls;
 using PriroBex.Core.Model;
 using PriroBex.Core.Service;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PriroBex.Core.Constants;
 using PriroBex.Core.Gateway;
 using AlbeNor.Model.API;
 using PriroBex.Core.Http;

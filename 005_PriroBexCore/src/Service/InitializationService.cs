@@ -1,5 +1,4 @@
 using PriroBex.Core.Dependencies;
-using PriroBex.Core.Resx;
 using PriroBex.Core.Util;
 using System;
 using System.Net.Http;

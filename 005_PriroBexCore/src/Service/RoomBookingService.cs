@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using PriroBex.Core.DataAccess;
 using PriroBex.Core.Dependencies;
 using PriroBex.Core.Gateway;
-using PriroBex.Core.HttpClient;
 using PriroBex.Core.Model;
 using PriroBex.Core.Presentation.StudentBooking;
 using PriroBex.Core.Util;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PriroBex.Core.Model;
 using PriroBex.Core.DataAccess;
-using PriroBex.Core.Constants;
 
 namespace PriroBex.Core.Service
 {

@@ -12,12 +12,10 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 
-using Evdevan.Campusbuss.Model.CampusFood;
 
 using PriroBex.Core.Http;
 
 using AlbeNor.Model.API;
-using AlbeNor.Model.Http.Response;
 
 using Newtonsoft.Json;
 

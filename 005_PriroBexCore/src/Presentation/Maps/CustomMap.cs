@@ -11,12 +11,9 @@ using Xamarin.Forms.Maps;
 using System.Collections.Generic;
 using PriroBex.Maps.ViewModel;
 using Xamarin.Forms;
-using PriroBex.Core.Factory;
 using Plugin.Geolocator;
 using PriroBex.Core.Util;
-using PriroBex.Core.AppConfiguration;
 using PriroBex.Core.Dependencies;
-using PriroBex.Core.Hybrid.Maps;
 using PriroBex.Core.Service;
 
 namespace PriroBex.Core.Presentation.Maps

@@ -7,8 +7,6 @@
  */
 using PriroBex.Core.Model;
 using PriroBex.Core.Presentation.CustomViews;
-using PriroBex.ScheduleClient;
-using PriroBex.Core.Presentation.Campus;
 using Xamarin.Forms;
 namespace PriroBex.Core.Presentation.Schema
 {

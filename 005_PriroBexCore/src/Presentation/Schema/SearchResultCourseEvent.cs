@@ -8,8 +8,6 @@
  */
 using PriroBex.Core.Model;
 using PriroBex.Core.Presentation.CustomViews;
-using PriroBex.ScheduleClient;
-using PriroBex.Core.Presentation.Campus;
 using Xamarin.Forms;
 using System;
 using System.Globalization;

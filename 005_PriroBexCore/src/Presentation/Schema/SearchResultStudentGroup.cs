@@ -7,7 +7,6 @@
  */
 using PriroBex.Core.Model;
 using PriroBex.Core.Presentation.CustomViews;
-using PriroBex.ScheduleClient;
 using Xamarin.Forms;
 
 namespace PriroBex.Core.Presentation.Schema

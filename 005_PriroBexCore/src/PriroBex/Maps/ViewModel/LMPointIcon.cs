@@ -1,5 +1,3 @@
-using Evdevan.Maps.Json;
-using Evdevan.Maps;
 
 namespace PriroBex.Maps.ViewModel
 {

@@ -1,0 +1,7 @@
+namespace AlbeNor.Model.API.Campusbuss
+{
+    public class CampusbussResult
+    {
+        public CampusbussResultCode ResultCode { get; set; }
+    }
+}

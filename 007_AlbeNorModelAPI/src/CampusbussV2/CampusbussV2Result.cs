@@ -1,0 +1,6 @@
+namespace AlbeNor.Model.API.CampusbussV2
+{
+    public class CampusbussV2Result
+    {
+    }
+}

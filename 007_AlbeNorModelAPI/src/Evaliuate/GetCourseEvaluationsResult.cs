@@ -1,0 +1,7 @@
+namespace AlbeNor.Model.API.Evaliuate
+{
+    public class GetCourseEvaluationsResult
+    {
+        public GetCourseEvaluationsResultCode ResultCode { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AlbeNor.Model.API.News
+{
+    public enum NewsImportanceLevel
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlbeNor.Model.API.StudentServices
+{
+    public enum ExamResultStatus
+    {
+        Failed, Passed
+    }
+}
