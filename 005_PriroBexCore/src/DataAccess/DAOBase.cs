@@ -35,7 +35,7 @@ namespace PriroBex.Core.DataAccess
 			});
 		}
 
-		protected async Task SaveObjectAsync<T>(object o, string path, Func<object,string> serializeDelegate = null)
+		protected async Task SaveObjectAsync<T>(T o, string path, Func<object,string> serializeDelegate = null)
         {
             await Task.Run(() =>
             {

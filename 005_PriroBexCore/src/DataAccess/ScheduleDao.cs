@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using PriroBex.Core.Dependencies;

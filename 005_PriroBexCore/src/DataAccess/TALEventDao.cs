@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using PriroBex.Core.Dependencies;
 using PriroBex.Core.Model;
 using PriroBex.Core.Service;
 using PriroBex.Core.Util;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using AcrDialogProgressConfig = Acr.UserDialogs.ProgressDialogConfig;
 using AlbeNor.Model.API;
 using AlbeNor.Model.API.Campusbuss;
 using Evdevan.Campusbuss.Model;

@@ -5,7 +5,8 @@ namespace PriroBex.Core.Model
         Past,
         Ongoing,
         Future,
-        Unknown
+        Unknown,
+        Cancelled
     }
 
     public enum CampusbussAreas

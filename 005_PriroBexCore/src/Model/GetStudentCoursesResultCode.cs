@@ -8,6 +8,10 @@ namespace PriroBex.Core.Model
 
         ErrorInvalidPersonnummer = 2,
 
-        InternalError = 3
+        InternalError = 3,
+
+        ErrorNoPersidSaved = 4,
+
+        ErrorMultiplePersidSaved = 5
     }
 }

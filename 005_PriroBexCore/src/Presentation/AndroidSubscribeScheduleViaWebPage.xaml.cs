@@ -91,8 +91,8 @@ namespace PriroBex.Core.Presentation
                         break;
                     }
 
-                case TryScheduleProxyResult.HadConnectivityIssue:
-                case TryScheduleProxyResult.NotConfigured:
+                case TryScheduleProxyResult.ConnectivityError:
+                case TryScheduleProxyResult.TemporaryError:
                     {
                         _UnavailableScheduleProxyLayout.IsVisible = true;
                         _UnavailableScheduleProxyLabel.IsVisible = true;

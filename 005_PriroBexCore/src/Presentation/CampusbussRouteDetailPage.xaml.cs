@@ -63,7 +63,7 @@ namespace PriroBex.Core.Presentation
         {
             base.OnAppearing();
 
-            TaskExtensions.Forget(FirstLoadAsync());
+            Util.TaskExtensions.Forget(FirstLoadAsync());
         }
 
         private void ChangeVisibleView(VisibleView visibleView)

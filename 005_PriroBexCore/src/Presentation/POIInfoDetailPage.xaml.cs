@@ -21,7 +21,7 @@ namespace PriroBex.Core.Presentation
 						if(pointViewModel != null)
 						{
 								Title = pointViewModel.FullTitle;
-								TaskExtensions.Forget(LoadContentAsync());
+								Util.TaskExtensions.Forget(LoadContentAsync());
 						}
 
 				}

@@ -908,9 +908,9 @@ namespace PriroBex.Core.Presentation
             // returns the default filter.
             var viewModel = new RoomBookingFilterViewModel
             {
-                DayFilter = filter.DayFilter != null ? (RoomBookingFilterDay)Enum.Parse(typeof(RoomBookingFilterDay), filter.DayFilter) : RoomBookingFilterDay.Today,
+                DayFilter = filter.DayFilter != null ? (RoomBookingFilterDay)Enum.Parse(typeof(RoomBookingFilterDay), filter.DayFilter) : RoomBookingFilterDay.Anyday,
                 SpecifiedStartDate = filter.SpecifiedStartDate,
-                TimeFilter = filter.TimeFilter != null ? (RoomBookingFilterTime)Enum.Parse(typeof(RoomBookingFilterTime), filter.TimeFilter) : RoomBookingFilterTime.Now,
+                TimeFilter = filter.TimeFilter != null ? (RoomBookingFilterTime)Enum.Parse(typeof(RoomBookingFilterTime), filter.TimeFilter) : RoomBookingFilterTime.Anytime,
                 SpecifiedStartTime = filter.SpecifiedStartTime,
                 BookingLength = filter.BookingLength > 0 ? filter.BookingLength : 1,
                 FilteredCampuses = filter.FilteredCampuses ?? new List<string>(),

@@ -453,7 +453,7 @@ namespace PriroBex.Core.Presentation
         {
             var testResult = await ServiceFactory.Instance.ScheduleService.TryScheduleProxy(url);
 
-            if (testResult != TryScheduleProxyResult.Working)
+            if (testResult != TryScheduleProxyResult.Success)
             {
                 if (Device.OS == TargetPlatform.iOS && presentGoogleCalendarPage == false)
                 {
@@ -462,8 +462,8 @@ namespace PriroBex.Core.Presentation
 
                     switch (testResult)
                     {
-                        case TryScheduleProxyResult.ConnectionProblem:
-                        case TryScheduleProxyResult.NoConnection:
+                        case TryScheduleProxyResult.ConnectivityError:
+                        case TryScheduleProxyResult.TemporaryError:
                             errorMessage = SchemaResources.Error_UnavailableScheduleProxyDialog;
                             break;
                         default:

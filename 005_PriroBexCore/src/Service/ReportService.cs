@@ -1,4 +1,5 @@
 using PriroBex.Core.DataAccess;
+using PriroBex.Core.Dependencies;
 using PriroBex.Core.Http;
 using PriroBex.Core.Util;
 using AlbeNor.Model.API.Log;
@@ -89,7 +90,7 @@ namespace PriroBex.Core.Service
         {
             await EnsureInitAsync();
             await QueueReportAsync(new LogLocationItemDTO { Caller = caller, Success = success, TimeElapsed = timeElapsed, Timeout = timeout });
-            TaskExtensions.Forget(TrySendAsync());
+            Util.TaskExtensions.Forget(TrySendAsync());
         }
 
         #endregion Location Reporting
@@ -100,7 +101,7 @@ namespace PriroBex.Core.Service
         {
             await EnsureInitAsync();
             await QueueReportAsync(new LogRequestItemDTO { RequestUri = requestAbsolutPath, StatusCode = statusCode, RequestDurationMillis = timeElapsed, Exception = exception?.ToString() });
-            TaskExtensions.Forget(TrySendAsync());
+            Util.TaskExtensions.Forget(TrySendAsync());
         }
 
         #endregion Request Reporting

@@ -1,6 +1,7 @@
 using PriroBex.Core.Model;
 using PriroBex.Core.Util;
 using AlbeNor.Model.API.StudentServices;
+using StudentCourseResultStatus = PriroBex.Core.Model.StudentCourseResultStatus;
 using System.Collections.Generic;
 using System.Linq;
 

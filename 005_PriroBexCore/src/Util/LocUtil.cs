@@ -87,12 +87,12 @@ namespace PriroBex.Core.Util
             }
             catch (System.FormatException)
             {
-                LogService ls = ServiceFactory.Instance.LogService;
+                Dependencies.ILogService ls = ServiceFactory.Instance.LogService;
                 ls.WLog("Failed to format localized message, format='" + format + "', #args=" + args.Length, Dependencies.LogTag.GENERAL);
             }
             catch (System.ArgumentNullException)
             {
-                LogService ls = ServiceFactory.Instance.LogService;
+                Dependencies.ILogService ls = ServiceFactory.Instance.LogService;
                 // The value returned below is the four-letter text "null", not a null reference.
                 ls.WLog("Failed to format localized message, format was null.", Dependencies.LogTag.GENERAL);
 

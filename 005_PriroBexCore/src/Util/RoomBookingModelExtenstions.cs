@@ -2,6 +2,8 @@ using System.Globalization;
 using System.Linq;
 using AlbeNor.Model.API.StudentRoomBooking;
 using PriroBex.Core.Model;
+using BookRoomResultCode = PriroBex.Core.Model.BookRoomResultCode;
+using UnbookRoomResultCode = PriroBex.Core.Model.UnbookRoomResultCode;
 
 namespace PriroBex.Core.Util
 {
