@@ -44,8 +44,8 @@ namespace PriroBex.Core.Gateway
             {
 
                 jsonResponse = await SimpleHttpClient.Instance.
-                    PerformGetAsync(new Uri(url), userAgentOverride: UserAgent,
-                                    maxRequestTimeInSeconds: 16);
+                    PerformGetAsync(new Uri(url), null, userAgent: UserAgent,
+                                    timeout: 16);
                 statusCode = 200;
             }
             catch(Exception e)

@@ -14,6 +14,12 @@ namespace PriroBex.Core.Http
     {
         protected static readonly ILogService Log = ServiceFactory.Instance.LogService;
 
+        /// <summary>
+        /// The setting PRIROBEX_SERVER: when set, every request goes to that server, keeping its path and query and
+        /// sending its own host in the Host header.
+        /// </summary>
+        static readonly string Server = Environment.GetEnvironmentVariable("PRIROBEX_SERVER");
+
         public AbstractHttpClient()
         {
         }
@@ -62,6 +68,11 @@ namespace PriroBex.Core.Http
         protected async Task<T> SendRequestInternalAsync<T>(Func<HttpResponseMessage, Task<T>> contentReaderTaskProvider, Func<HttpRequestMessage> requestProvider, double timeout = 16, int maxRetries = 0, AuthenticationHeaderValue authorization = null)
         {
             var request = requestProvider.Invoke();
+            if (!string.IsNullOrEmpty(Server))
+            {
+                request.Headers.Host = request.RequestUri.Authority;
+                request.RequestUri = new Uri(new Uri(Server), request.RequestUri.PathAndQuery);
+            }
 
             Log.DLog("SendRequest " + request.RequestUri, LogTag.HTTP);
             var statusCodeString = "undefined";

@@ -215,9 +215,9 @@ namespace PriroBex.Core.Presentation
                         {
                             requireLogIn = true;
                         }
-                        (fault as HttpClientException).HandleAppProxyHttpClientException(out errorMessage);
+                        HttpUtil.HandleAppProxyHttpClientException(fault as HttpClientException, out errorMessage);
                     }
-                    fault.HandleExceptionAfterHttpRequest();
+                    HttpUtil.HandleExceptionAfterHttpRequest(fault);
 
                     if (requireLogIn)
                     {

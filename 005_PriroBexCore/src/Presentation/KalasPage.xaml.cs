@@ -19,7 +19,7 @@ namespace PriroBex.Core.Presentation
         private string _DocumentPath;
 
         public KalasPage()
-            : base(hasNavigationItems: true)
+            : base(addLoginToolbarItems: true)
         {
             InitializeComponent();
 
@@ -124,7 +124,7 @@ namespace PriroBex.Core.Presentation
             Exception failure = null;
             try
             {
-                ServiceFactory.Instance.CompatibilityService.OpenPdfFile("kalas_program.pdf", _DocumentPath, PriroBexResources.Kalas_Message_ChooseAnApplicationToOpenPDF, handleResult: async exception =>
+                ServiceFactory.Instance.CompatibilityService.OpenPdfFile("kalas_program.pdf", _DocumentPath, PriroBexResources.Kalas_Message_ChooseAnApplicationToOpenPDF, errorAction: async exception =>
                 {
                     if (exception != null)
                     {

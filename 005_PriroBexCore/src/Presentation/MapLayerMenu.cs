@@ -18,6 +18,7 @@ using Xamarin.Forms;
 using System.Threading.Tasks;
 
 using PriroBex.Core.Model;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Color = Xamarin.Forms.Color;
 using Image = Xamarin.Forms.Image;

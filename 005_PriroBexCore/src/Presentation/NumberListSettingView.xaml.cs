@@ -10,6 +10,13 @@ namespace PriroBex.Core.Presentation
     public partial class NumberListSettingView : ContentView
     {
         List<INumberViewModel> _NumberList;
+
+        public NumberListSettingView(INumberListSettingViewModel viewModel)
+        {
+            InitializeComponent();
+            BindingContext = viewModel;
+            _NumberList = viewModel.NumberList;
+        }
 			
         void PickerSelectedIndexChanged(object sender, EventArgs e)
 		{

@@ -541,7 +541,7 @@ namespace PriroBex.Core.Presentation
 				if (toTimeEdit)
 				{
 					ServiceFactory.Instance.CompatibilityService.ClearWebViewCaches();
-					await Navigation.PushModalAsync(new EvdevanNavPage(new TimeEditLoginPage(url: timeEditStudentBookingLoginUrl)));
+					await Navigation.PushModalAsync(new EvdevanNavPage(new TimeEditLoginPage(timeEditLoginUrl: timeEditStudentBookingLoginUrl)));
 				}
 			}
 			else if (successAlertTask != null)

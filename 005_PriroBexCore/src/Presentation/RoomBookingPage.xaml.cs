@@ -82,7 +82,7 @@ namespace PriroBex.Core.Presentation
       }
       _PushingPage = true;
       try {
-        await Navigation.PushModalAsync(new EvdevanNavPage(new RoomBookingFilterPage(isSearchMode: false, isFilterMode: false)));
+        await Navigation.PushModalAsync(new EvdevanNavPage(new RoomBookingFilterPage(isSearchView: false, turnOffLocation: false)));
       }
       finally {
         _PushingPage = false;
@@ -96,7 +96,7 @@ namespace PriroBex.Core.Presentation
       }
       _PushingPage = true;
       try {
-        await Navigation.PushModalAsync(new EvdevanNavPage(new RoomBookingFilterPage(isSearchMode: true, isFilterMode: false)));
+        await Navigation.PushModalAsync(new EvdevanNavPage(new RoomBookingFilterPage(isSearchView: true, turnOffLocation: false)));
       }
       finally {
         _PushingPage = false;

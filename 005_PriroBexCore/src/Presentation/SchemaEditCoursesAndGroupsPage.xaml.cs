@@ -619,7 +619,7 @@ namespace PriroBex.Core.Presentation
 			}
 			else
 			{
-                editButton = UiUtil.CreateImageButton(imagePath: Device.OnPlatform("ic_mode_edit.png", "ic_mode_edit_white.png", null));
+                editButton = UiUtil.CreateImageButton(imageName: Device.OnPlatform("ic_mode_edit.png", "ic_mode_edit_white.png", null));
 
                 if (Device.RuntimePlatform == Device.Android)
                 {
@@ -644,7 +644,7 @@ namespace PriroBex.Core.Presentation
 			}
 			else
 			{
-                searchButton = UiUtil.CreateImageButton(imagePath: Device.OnPlatform("ic_search.png", "ic_search_white.png", null));
+                searchButton = UiUtil.CreateImageButton(imageName: Device.OnPlatform("ic_search.png", "ic_search_white.png", null));
 
                 if (Device.RuntimePlatform == Device.Android)
                 {
@@ -702,7 +702,7 @@ namespace PriroBex.Core.Presentation
 			}
 			else
 			{
-                editButton = UiUtil.CreateImageButton(imagePath: Device.OnPlatform("ic_mode_edit.png", "ic_mode_edit_white.png", null));
+                editButton = UiUtil.CreateImageButton(imageName: Device.OnPlatform("ic_mode_edit.png", "ic_mode_edit_white.png", null));
 
                 if (Device.RuntimePlatform == Device.Android)
                 {
@@ -727,7 +727,7 @@ namespace PriroBex.Core.Presentation
 			}
 			else
 			{
-                searchGroupsButton = UiUtil.CreateImageButton(imagePath: Device.OnPlatform("ic_search.png", "ic_search_white.png", null));
+                searchGroupsButton = UiUtil.CreateImageButton(imageName: Device.OnPlatform("ic_search.png", "ic_search_white.png", null));
 
                 if (Device.RuntimePlatform == Device.Android)
                 {

@@ -65,12 +65,12 @@ namespace PriroBex.Core.Presentation
 
                     if (group.HasChildStudentGroups)
                     {
-                        var page = new SchemaChildGroupsEditorPage(group, forceNaviration: true);
+                        var page = new SchemaChildGroupsEditorPage(group, fromSearch: true);
                         await Navigation.PushAsync(page);
                     }
                     else
                     {
-                        var page = new SchemaGroupInfoPage(group, forceNaviration: true);
+                        var page = new SchemaGroupInfoPage(group, fromSearch: true);
                         await Navigation.PushAsync(page);
                     }
 

@@ -594,6 +594,12 @@ namespace PriroBex.Core.Presentation
 				ReportUtil.Report(ex, Severity.Warning, "AddBookExamReminderAsync.main");
 			}
 		}
+
+		/// <summary>The placeholder of the pre-booking message, from the config's V2 messages when it has them.</summary>
+		string GetMessageHint(AlbeNor.Model.API.TAL.TALConfigDTO config)
+		{
+			return (config?.Messages as AlbeNor.Model.API.TAL.TalMessagesV2)?.TalBookingSendPrebookMessageHint?.GetLocalizedString();
+		}
 	}
 	#endregion // Calendar booking call section
 }

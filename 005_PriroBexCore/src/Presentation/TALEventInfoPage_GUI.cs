@@ -13,6 +13,7 @@ using PriroBex.Core.Http;
 using AlbeNor.Model.API;
 
 using ToggledEventArgs = Xamarin.Forms.ToggledEventArgs;
+using Switch = Xamarin.Forms.Switch;
 
 namespace PriroBex.Core.Presentation
 {

@@ -82,7 +82,7 @@ namespace PriroBex.Core.Presentation
 			if (Device.OS == TargetPlatform.Android)
 			{
 				listView.SeparatorColor = Color.FromHsla(
-					hue: 0, saturation: 0, luminosity: 0.5, alpha: 0.8);
+					h: 0, s: 0, l: 0.5, a: 0.8);
 			}
 
 			listView.Header = new Label { HeightRequest = 0 };
