@@ -19,7 +19,7 @@ app.Use(async (context, next) =>
 });
 
 SignIn.Map(app);
-var api = app.MapGroup("/api").RequireHost(Store.AppProxyHost);
+var api = app.MapGroup("/api").RequireHost("appproxy.example");
 var authApi = api.MapGroup("").AddEndpointFilter((context, next) =>
     Store.User(context.HttpContext) != null ? next(context) : ValueTask.FromResult<object?>(Results.Unauthorized()));
 Public.Map(api);

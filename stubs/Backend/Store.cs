@@ -7,8 +7,6 @@ using System.Text.RegularExpressions;
 
 static class Store
 {
-    public const string AppProxyHost = "appproxy.example";
-
     public static readonly JsonObject Seed = JsonNode.Parse(Regex.Replace(
         File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")), @"\{day([+-]\d+)?\}",
         match => DateTime.Today.AddDays(match.Groups[1].Success ? int.Parse(match.Groups[1].Value) : 0).ToString("yyyy-MM-dd")),
