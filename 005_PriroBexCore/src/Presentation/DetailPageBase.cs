@@ -21,8 +21,8 @@ namespace PriroBex.Core.Presentation
 
 			if (_AddLoginToolbarItems)
 			{
-				this.loginToolbarItem = new ToolbarItem(Presentation.PriroBexResources.Label_Login, "login.png", () => ServiceFactory.Instance.MessagingService.SendShowLoginViewMessage());
-				this.logoutToolbarItem = new ToolbarItem(Presentation.PriroBexResources.Label_Logout, "logout.png", async () => await ServiceFactory.Instance.AuthenticationService.LogoutAsync());
+				this.loginToolbarItem = new ToolbarItem(PriroBexResources.Label_Login, "login.png", () => ServiceFactory.Instance.MessagingService.SendShowLoginViewMessage());
+				this.logoutToolbarItem = new ToolbarItem(PriroBexResources.Label_Logout, "logout.png", async () => await ServiceFactory.Instance.AuthenticationService.LogoutAsync());
 
 				// Initially set
 				UpdateLoginLogoutToolBarItem();

@@ -227,7 +227,7 @@ namespace PriroBex.Core.Presentation
 				}
 			} catch (HttpClientException ex)
 			{
-				string message = Presentation.PriroBexResources.TALSearch_Error;
+				string message = PriroBexResources.TALSearch_Error;
 				HttpUtil.HandleAppProxyHttpClientException(ex, out message);
 				HttpUtil.HandleExceptionAfterHttpRequest(ex, Severity.Warning);
 
