@@ -83,8 +83,8 @@ namespace PriroBex.Core.Presentation.Schema
 			};
 			// Example: a RootGroupFirstCell binds Image.Source to RootListViewImageName and a
 			// plain GroupFirstCell binds it to ListViewImageName. The names come from
-			// GroupFirstCellBase but resolve on whatever item is bound.
-			var imagePropertyNameName = (_this is RootGroupFirstCell) ? nameof(GroupFirstCellBase.RootListViewImageName) : nameof(GroupFirstCellBase.ListViewImageName);
+			// SchemaStudentGroup but resolve on whatever item is bound.
+			var imagePropertyNameName = (_this is RootGroupFirstCell) ? nameof(SchemaStudentGroup.RootListViewImageName) : nameof(SchemaStudentGroup.ListViewImageName);
 			image.SetBinding(Image.SourceProperty, imagePropertyNameName);
 
 			var nameLabel = new Label()

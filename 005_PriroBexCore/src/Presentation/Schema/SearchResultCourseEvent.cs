@@ -104,7 +104,7 @@ namespace PriroBex.Core.Presentation.Schema
 
 			};
 			// Binds through the property name constant on SchemaCourseEvent, while the other lines
-			// bind by nameof on SchemaCourseEventIntern1; all paths resolve against whatever item
+			// bind by nameof on SchemaCourseEvent; all paths resolve against whatever item
 			// ends up as the binding context.
 			nameLabel.SetBinding(Label.TextProperty, SchemaCourseEvent.LocalizedCourseLabelProperty);
 
@@ -123,7 +123,7 @@ namespace PriroBex.Core.Presentation.Schema
 				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
 				LineBreakMode = LineBreakMode.TailTruncation
 			};
-			notificationLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEventIntern1.Campus));
+			notificationLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEvent.Campus));
 
 			return new StackLayout()
 			{
@@ -143,7 +143,7 @@ namespace PriroBex.Core.Presentation.Schema
 					FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
 					LineBreakMode = LineBreakMode.NoWrap
 				};
-			eventTimeLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEventIntern1.Period));
+			eventTimeLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEvent.Period));
 
 			var paceLabel = new ScheduleSearchResultLabel()
 			{
@@ -151,7 +151,7 @@ namespace PriroBex.Core.Presentation.Schema
 				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
 				LineBreakMode = LineBreakMode.NoWrap
 			};
-			paceLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEventIntern1.PaceLabel));
+			paceLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEvent.PaceLabel));
 
 
 			var turnLabel =
@@ -161,10 +161,10 @@ namespace PriroBex.Core.Presentation.Schema
 					FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
 					LineBreakMode = LineBreakMode.NoWrap
 				};
-			turnLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEventIntern1.TurnLabel));
+			turnLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEvent.TurnLabel));
 			// The turn label hides when ShowTurnInfo is false, leaving only period and pace in the
 			// line.
-			turnLabel.SetBinding(Label.IsVisibleProperty, nameof(SchemaCourseEventIntern1.ShowTurnInfo));
+			turnLabel.SetBinding(Label.IsVisibleProperty, nameof(SchemaCourseEvent.ShowTurnInfo));
 
 
 			return new StackLayout()
