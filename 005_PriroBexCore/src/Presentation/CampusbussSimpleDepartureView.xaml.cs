@@ -10,7 +10,6 @@ using PriroBex.Core.Presentation.Campusbuss;
 
 namespace PriroBex.Core.Presentation
 {
-    [XamlFilePath("Presentation/Views/CampusbussSimpleDepartureView.xaml")]
     public partial class CampusbussSimpleDepartureView : ContentView
     {
         public CampusbussSimpleDepartureView(DepartureViewModel viewModel)

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PriroBex.Core.Presentation
 {
-    [XamlFilePath("Presentation/Views/OnOffSettingView.xaml")]
     public partial class OnOffSettingView : ContentView
     {
         public OnOffSettingView(IOnOffSettingViewModel viewModel)

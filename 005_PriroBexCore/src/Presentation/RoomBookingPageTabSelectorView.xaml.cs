@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PriroBex.Core.Presentation
 {
-	[XamlFilePath("Presentation/Pages/DetailPages/StudentBooking/RoomBookingPageTabSelectorView.xaml")]
 	public partial class RoomBookingPageTabSelectorView : ContentView
 	{
 		public event EventHandler<int> TabSelected;

@@ -14,7 +14,6 @@ using PriroBex.Core.Presentation.StudentBooking;
 
 namespace PriroBex.Core.Presentation
 {
-	[XamlFilePath("Presentation/Pages/DetailPages/StudentBooking/RoomBookingSearchListView.xaml")]
 	public partial class RoomBookingSearchListView : ContentView
 	{
 		private bool _IsLoading = false;

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PriroBex.Core.Presentation
 {
-    [XamlFilePath("Presentation/Views/Schema/ScheduleSimpleEventView.xaml")]
     public partial class ScheduleSimpleEventView : ContentView
     {
         public ScheduleSimpleEventView(SchemaCalEvent calEvent)

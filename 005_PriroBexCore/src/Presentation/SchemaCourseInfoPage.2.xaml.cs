@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PriroBex.Core.Presentation
 {
-	[XamlFilePath("Presentation/Pages/DetailPages/Schema/SchemaCourseInfoPage.xaml")]
 	public partial class SchemaCourseInfoPage : SafeContentPage
 	{
 		private ScheduleController Controller = ScheduleController.Instance;

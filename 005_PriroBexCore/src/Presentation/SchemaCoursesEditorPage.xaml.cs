@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PriroBex.Core.Presentation
 {
-	[XamlFilePath("Presentation/Pages/DetailPages/Schema/SchemaCoursesEditorPage.xaml")]
 	public partial class SchemaCoursesEditorPage : SafeContentPage
 	{
 		public SchemaCoursesEditorPage()

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PriroBex.Core.Presentation
 {
-    [XamlFilePath("Presentation/Views/TalNotification/TalNotificationView.xaml")]
     public partial class TalNotificationView : ContentView
     {
         TalNotificationViewModel ViewModel { get; }

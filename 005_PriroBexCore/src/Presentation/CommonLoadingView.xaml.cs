@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace PriroBex.Core.Presentation
+{
+    public partial class CommonLoadingView : ContentView
+    {
+        public CommonLoadingView()
+        {
+            InitializeComponent();
+        }
+    }
+}
