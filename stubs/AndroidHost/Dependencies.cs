@@ -23,9 +23,7 @@ namespace PriroBex.Droid
             DependencyService.Register<IClipboardService, ClipboardService_Android>();
             DependencyService.Register<ICompatibilityService, CompatibilityService_Android>();
             DependencyService.Register<IEmailService, EmailService_Android>();
-#if PRIROBEX_APP
             DependencyService.Register<IPermissionService, PermissionService_Android>();
-#endif
             DependencyService.Register<ISecureStorage, SecureStorage_Android>();
             DependencyService.Register<IFileSystemService, FileSystemService_Android>();
             DependencyService.Register<ILogService, LogService_Android>();
@@ -129,7 +127,6 @@ namespace PriroBex.Droid
             Host.Note("add all-day calendar event " + start.ToString("yyyy-MM-dd") + ": " + title + " (" + description + ")");
     }
 
-#if PRIROBEX_APP
     public class PermissionService_Android : IPermissionService
     {
         public void CheckLocationPermission(CheckLocationMessages messages, Action<bool> completion) => completion(true);
@@ -144,7 +141,6 @@ namespace PriroBex.Droid
 
         public void RequestCalendarPermission(CheckCalendarMessages messages, Action<bool, string> completion) => completion(true, "");
     }
-#endif
 
     public class EmailService_Android : IEmailService
     {

@@ -7,12 +7,7 @@ namespace PriroBex.Droid
     {
         public static void Main()
         {
-#if PRIROBEX_APP
             Host.Run(() => new PriroBex.Core.App());
-#else
-            // TODO: App.cs does not compile yet; define PRIROBEX_APP in AndroidHost.csproj when it does.
-            Console.Error.WriteLine("PriroBex.Core's App does not compile yet.");
-#endif
         }
     }
 }
