@@ -133,6 +133,12 @@ namespace PriroBex.Droid
                         ((IListViewController)usable.List).NotifyRowTapped(usable.Section, usable.Row, x);
                     break;
                 case Cell x: usable.Table.Model.RowSelected(usable.Section, usable.Row); break;
+                // NControl's renderer turns a touch into TouchesBegan and TouchesEnded.
+                case NControl.Abstractions.NControlView x:
+                    var touch = new[] { new NGraphics.Point(x.Width / 2, x.Height / 2) };
+                    x.TouchesBegan(touch);
+                    x.TouchesEnded(touch);
+                    break;
                 case View x when x.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     foreach (var tap in x.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                         tap.SendTapped(x);

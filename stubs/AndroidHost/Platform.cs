@@ -37,6 +37,13 @@ namespace PriroBex.Droid
 
         public static void Run(Func<Application> createApp)
         {
+            Start(createApp);
+            Commands.Run();
+        }
+
+        // OnCreate's part on the UI thread, without the command loop.
+        public static void Start(Func<Application> createApp)
+        {
             Directory.CreateDirectory(DataFolder);
             // HTTP requests in flight are outstanding work: the screen waits for them.
             _HttpListener = new ActivityListener
@@ -50,7 +57,6 @@ namespace PriroBex.Droid
             _UiThread = new Thread(Loop) { IsBackground = true, Name = "UI" };
             _UiThread.Start();
             Invoke(() => OnCreate(createApp), false);
-            Commands.Run();
         }
 
         static int OnCreate(Func<Application> createApp)

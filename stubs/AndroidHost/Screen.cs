@@ -123,7 +123,11 @@ namespace PriroBex.Droid
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
-            if (element is View view && view.IsEnabled && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+            // A grid child covered by a later one in the same cell is not seen.
+            if (element.Parent is Grid grid && grid.Children.Skip(grid.Children.IndexOf((View)element) + 1)
+                .Any(c => c.IsVisible && Grid.GetRow(c) == Grid.GetRow((View)element) && Grid.GetColumn(c) == Grid.GetColumn((View)element)))
+                return;
+            if (element is View view && view.IsEnabled && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view is NControl.Abstractions.NControlView)
                 && !(view is Button || view is InputView || view is Switch || view is Picker || view is DatePicker))
                 Block(o, new Usable { Item = view }, inner => Show(element, inner));
             else

@@ -1,0 +1,68 @@
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace PriroBex.Tests
+{
+    /// <summary>J1-J3: the program started as a user starts it, against the backend stand-in.</summary>
+    public class StartAndSignInTests : IClassFixture<Backend>
+    {
+        readonly Backend _Backend;
+
+        public StartAndSignInTests(Backend backend)
+        {
+            _Backend = backend;
+        }
+
+        [Fact]
+        public void StartsToTheHomePageWithTheMenuOfAnAnonymousUser()
+        {
+            using (var host = new HostSession(_Backend))
+            {
+                Assert.Contains("Log in", host.Screen);
+                Assert.Contains("New student?", host.Screen);
+                Assert.DoesNotContain("Log out", host.Screen);
+
+                var home = host.Do("menu");
+                Assert.Contains("Hi!", home);
+                Assert.Contains("Campus bus", home);
+            }
+        }
+
+        [Fact]
+        public void LogInThroughTheSignInPageEndsWithTheWelcomeAndTheLoggedInMenu()
+        {
+            using (var host = new HostSession(_Backend))
+            {
+                var menu = host.Tap("Log in");
+                Assert.Contains("Log out", menu);
+                Assert.Contains("Room booking", menu);
+
+                Assert.Contains("Welcome, Anna!", host.Do("menu"));
+            }
+        }
+
+        [Fact]
+        public void LogOutAfterItsConfirmationReturnsToTheAnonymousMenuAndTheTokenIsRefused()
+        {
+            using (var host = new HostSession(_Backend))
+            {
+                host.Tap("Log in");
+                var userToken = (string)JObject.Parse(File.ReadAllText(Path.Combine(host.DataFolder, "shared_prefs", "SPrirobex.json")))
+                    ["se.evdevan.prirobex.student.UserToken"];
+
+                Assert.Contains("Are you sure you want to log out?", host.Tap("Log out"));
+                var home = host.Do("answer 1");
+                Assert.Contains("Log in", home);
+                Assert.Contains("Hi!", home);
+
+                var renew = new HttpRequestMessage(HttpMethod.Get, _Backend.Address + "/oauth/token");
+                renew.Headers.Host = "mobileauth.example";
+                renew.Headers.Add("Authorization", "Bearer " + userToken);
+                Assert.Equal(HttpStatusCode.Unauthorized, new HttpClient().Send(renew).StatusCode);
+            }
+        }
+    }
+}
