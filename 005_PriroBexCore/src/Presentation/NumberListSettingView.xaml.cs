@@ -14,8 +14,8 @@ namespace PriroBex.Core.Presentation
         public NumberListSettingView(INumberListSettingViewModel viewModel)
         {
             InitializeComponent();
-            BindingContext = viewModel;
             _NumberList = viewModel.NumberList;
+            BindingContext = viewModel;
         }
 			
         void PickerSelectedIndexChanged(object sender, EventArgs e)
