@@ -123,7 +123,7 @@ namespace PriroBex.Droid
 
         public static void EndWork() => Interlocked.Decrement(ref _Busy);
 
-        // Waits until the UI queue is idle and no work is outstanding for a quiet period.
+        // Waits until the UI queue is idle and no work is outstanding (a loading dialog shown counts) for a quiet period.
         public static void Settle()
         {
             long start = Clock.ElapsedMilliseconds, quietSince = start;
@@ -133,7 +133,7 @@ namespace PriroBex.Droid
                 long now = Clock.ElapsedMilliseconds;
                 ThreadPool.GetMaxThreads(out int max, out _);
                 ThreadPool.GetAvailableThreads(out int free, out _);
-                if (_Pending > 0 || _Busy > 0 || ThreadPool.PendingWorkItemCount > 0 || max > free)
+                if (_Pending > 0 || _Busy > 0 || Screen.Loading != null || ThreadPool.PendingWorkItemCount > 0 || max > free)
                     quietSince = now;
                 else if (now - Math.Max(quietSince, Interlocked.Read(ref _LastActivity)) >= QuietMs)
                     return;
