@@ -49,7 +49,7 @@ namespace PriroBex.Core.Http
         {
             if (httpResponseMessage != null)
             {
-                return await httpResponseMessage.Content.ReadAsStreamAsync();
+                return new MemoryStream(await httpResponseMessage.Content.ReadAsByteArrayAsync());
             }
             return null;
         }
