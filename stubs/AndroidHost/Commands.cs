@@ -10,7 +10,7 @@ namespace PriroBex.Droid
 {
     public static class Commands
     {
-        const string Help = "commands: tap N, type N text, toggle N, pick N index, date N yyyy-MM-dd, back, menu, answer <choice>, quit";
+        const string Help = "commands: tap N, type N text, toggle N, pick N index, date N yyyy-MM-dd, back, menu, answer <choice>, wait [seconds], quit";
 
         public static void Run()
         {
@@ -24,6 +24,14 @@ namespace PriroBex.Droid
                 Console.WriteLine("> " + line);
                 if (line == "quit")
                     break;
+                // wait: the user looks at the screen for a while (2 s unless told) while the app goes on.
+                var wait = line.Split(' ');
+                if (wait[0] == "wait")
+                {
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(wait.Length > 1 && double.TryParse(wait[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) ? seconds : 2));
+                    Show();
+                    continue;
+                }
                 var error = Host.Invoke(() => Safely(() => Execute(line)), false);
                 if (error != null)
                     Console.WriteLine("? " + error);
@@ -119,6 +127,7 @@ namespace PriroBex.Droid
             switch (usable.Item)
             {
                 case ToolbarItem x: ((IMenuItemController)x).Activate(); break;
+                case Action x: x(); break; // a map marker's info window
                 case Button x:
                     var button = (IButtonController)x;
                     button.SendPressed();

@@ -2,10 +2,12 @@
 // and numbers what can be used; shows alerts, action sheets, prompts and the UserDialogs loading dialog; and, as the
 // renderers do, raises page and list-row appearing, enables the shown pages and starts WebView loads.
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
 using Acr.UserDialogs;
 using PriroBex.Core.Presentation.CustomViews;
 using Xamarin.Forms;
@@ -56,6 +58,7 @@ namespace PriroBex.Droid
         {
             _Changed = false;
             Usables.Clear();
+            Maps.DisposeLeft();
             var path = Path();
             UpdateShown(path.FirstOrDefault());
             var o = new List<string> { new string('=', 72) };
@@ -121,7 +124,7 @@ namespace PriroBex.Droid
 
         static void Walk(Element element, List<string> o)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
                 return;
             // A grid child covered by a later one in the same cell is not seen.
             if (element.Parent is Grid grid && grid.Children.Skip(grid.Children.IndexOf((View)element) + 1)
@@ -159,7 +162,13 @@ namespace PriroBex.Droid
                     if (x.IsRunning)
                         o.Add("(loading...)");
                     break;
-                case PdfReaderView x: o.Add("pdf: " + x.PdfDocumentFilePath); break;
+                case PdfReaderView x:
+                    o.Add("pdf: " + x.PdfDocumentFilePath);
+                    // The text a simple PDF shows: its (string) Tj operators.
+                    if (File.Exists(x.PdfDocumentFilePath))
+                        foreach (Match text in Regex.Matches(File.ReadAllText(x.PdfDocumentFilePath, Encoding.Latin1), @"\(((?:\\.|[^\\)])*)\)\s*Tj"))
+                            o.Add("  " + Regex.Replace(text.Groups[1].Value, @"\\(.)", "$1"));
+                    break;
                 case WebView x:
                     var state = WebViews.GetValue(x, key => new WebViewLoader.State());
                     _Changed |= WebViewLoader.Update(x, state);
@@ -175,12 +184,8 @@ namespace PriroBex.Droid
                             Row(o, new Usable { Item = x.Model.GetCell(s, r), Table = x, Section = s, Row = r });
                     }
                     break;
+                case Xamarin.Forms.Maps.Map x: _Changed |= Maps.Show(x, o); break;
                 default:
-                    // Map pins, by name, from whatever map the view is.
-                    if (element.GetType().GetProperty("Pins")?.GetValue(element) is IEnumerable pins)
-                        foreach (var pin in pins)
-                            o.Add("pin: " + Property(pin, "Label") + " " + Property(pin, "Address") + " ("
-                                + Property(Property(pin, "Position"), "Latitude") + ", " + Property(Property(pin, "Position"), "Longitude") + ")");
                     foreach (var child in ((IElementController)element).LogicalChildren)
                         Walk(child, o);
                     break;
@@ -282,7 +287,7 @@ namespace PriroBex.Droid
         }
 
         // A usable thing: its number, then what it shows, indented under the number.
-        static void Block(List<string> o, Usable usable, Action<List<string>> show)
+        public static void Block(List<string> o, Usable usable, Action<List<string>> show)
         {
             var number = Number(usable);
             var inner = new List<string>();
@@ -308,8 +313,6 @@ namespace PriroBex.Droid
         }
 
         static string Quote(string text, string placeholder) => "\"" + text + "\"" + (string.IsNullOrEmpty(placeholder) ? "" : " (" + placeholder + ")");
-
-        static object Property(object o, string name) => o?.GetType().GetProperty(name)?.GetValue(o);
     }
 
     sealed class UserDialogs_Android : IUserDialogs
