@@ -19,10 +19,14 @@ app.Use(async (context, next) =>
 });
 
 SignIn.Map(app);
+Resources.Map(app);
 var api = app.MapGroup("/api").RequireHost("appproxy.example");
 var authApi = api.MapGroup("").AddEndpointFilter((context, next) =>
     Store.User(context.HttpContext) != null ? next(context) : ValueTask.FromResult<object?>(Results.Unauthorized()));
 Public.Map(api);
 Info.Map(authApi);
+Campusbuss.Map(api);
+CourseEvaluations.Map(authApi);
+RequestLog.Map(api);
 authApi.MapFallback("{**path}", () => Results.NotFound());
 app.Run();
