@@ -70,8 +70,9 @@ namespace PriroBex.Tests
                 {
                     var text = _Output.ToString(from, _Output.Length - from);
                     var header = text.IndexOf(new string('=', 72));
+                    // The screen, after what the phone showed outside the app (browser, mail) meanwhile.
                     if (header >= 0 && _LastLength == _Output.Length)
-                        return text.Substring(header);
+                        return text;
                     _LastLength = _Output.Length;
                 }
             }
