@@ -140,7 +140,7 @@ namespace PriroBex.Droid
             {
                 case Label x: Text(o, x.FormattedText?.ToString() ?? x.Text); break;
                 case ListButton x: Text(o, x.Text); break; // not clickable on Android: the row gets the tap
-                case Button x: Control(o, x, "button: " + x.Text); break;
+                case Button x: Control(o, x, "button: " + x.Text + ((x.ImageSource as FileImageSource)?.File is string image ? " (" + image + ")" : "")); break;
                 case Entry x: Control(o, x, "entry: " + Quote(x.IsPassword ? new string('*', x.Text?.Length ?? 0) : x.Text, x.Placeholder)); break;
                 case Editor x: Control(o, x, "editor: " + Quote(x.Text, x.Placeholder)); break;
                 case SearchBar x: Control(o, x, "search: " + Quote(x.Text, x.Placeholder)); break;

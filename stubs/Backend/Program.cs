@@ -24,5 +24,6 @@ var authApi = api.MapGroup("").AddEndpointFilter((context, next) =>
     Store.User(context.HttpContext) != null ? next(context) : ValueTask.FromResult<object?>(Results.Unauthorized()));
 Public.Map(api);
 Info.Map(authApi);
+Schedule.Map(app, authApi);
 authApi.MapFallback("{**path}", () => Results.NotFound());
 app.Run();

@@ -127,6 +127,7 @@ namespace PriroBex.Core.Presentation
 			};
 			_ErrorLogInViewLoginButtonLayout.Children.Add(loginButton);
 
+            AddShowScheduleButton();
             AddSubscribeButtonToLayout();
 
             if (Device.RuntimePlatform == Device.iOS)
