@@ -25,5 +25,6 @@ var authApi = api.MapGroup("").AddEndpointFilter((context, next) =>
 Public.Map(api);
 Info.Map(authApi);
 Schedule.Map(app, authApi);
+StudentServices.Map(authApi);
 authApi.MapFallback("{**path}", () => Results.NotFound());
 app.Run();
