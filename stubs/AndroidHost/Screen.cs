@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Acr.UserDialogs;
 using PriroBex.Core.Presentation.CustomViews;
 using Xamarin.Forms;
@@ -31,6 +32,7 @@ namespace PriroBex.Droid
         static readonly ConditionalWeakTable<ListView, HashSet<object>> AppearedItems = new ConditionalWeakTable<ListView, HashSet<object>>();
         static readonly ConditionalWeakTable<WebView, WebViewLoader.State> WebViews = new ConditionalWeakTable<WebView, WebViewLoader.State>();
         static readonly List<Action> Appearing = new List<Action>();
+        static readonly ConditionalWeakTable<NavigationPage, object> Popping = new ConditionalWeakTable<NavigationPage, object>();
         static List<Page> _Shown = new List<Page>();
         static bool _Changed;
 
@@ -87,6 +89,21 @@ namespace PriroBex.Droid
             return (string.Join("\n", o) + "\n", _Changed);
         }
 
+        // As Android's navigation renderer, a pop shows the page below (Appearing) before the pop's task completes.
+        static void Pop(object sender, NavigationRequestedEventArgs args)
+        {
+            var stack = ((NavigationPage)sender).Navigation.NavigationStack;
+            async Task<bool> Shown()
+            {
+                await Task.Yield();
+                args.Page.SendDisappearing();
+                stack[stack.Count - 2].SendAppearing();
+                return true;
+            }
+            if (stack.Count > 1 && stack.Last() == args.Page)
+                args.Task = Shown();
+        }
+
         // Pages that stop or start being shown get Disappearing/Appearing, as the renderers send them.
         static void UpdateShown(Page top)
         {
@@ -96,6 +113,8 @@ namespace PriroBex.Droid
                 if (page == null || shown.Contains(page))
                     return;
                 shown.Add(page);
+                if (page is NavigationPage navigation && Popping.TryAdd(navigation, null))
+                    ((INavigationPageController)navigation).PopRequested += Pop;
                 if (page is FlyoutPage flyout)
                 {
                     Add(flyout.Flyout);

@@ -26,5 +26,6 @@ Public.Map(api);
 Info.Map(authApi);
 Schedule.Map(app, authApi);
 StudentServices.Map(authApi);
+RoomBooking.Map(authApi);
 authApi.MapFallback("{**path}", () => Results.NotFound());
 app.Run();
