@@ -1,0 +1,113 @@
+using System;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace PriroBex.Tests
+{
+    /// <summary>J10-J13: schedule, study results and study-room booking, driven as a user drives the app.</summary>
+    public class StudyPlanningJobTests : IClassFixture<Backend>
+    {
+        readonly Backend _Backend;
+
+        public StudyPlanningJobTests(Backend backend)
+        {
+            _Backend = backend;
+        }
+
+        [Fact]
+        public void ACourseFoundAndAddedIsSavedWithTheStudentsSchedule()
+        {
+            using (var host = new HostSession(_Backend))
+            {
+                host.Tap("Log in");
+                host.Tap("Schedule");
+                host.Do("tap 2"); // the courses' search button, first under the toolbar
+                host.Do("type " + host.Number("search:") + " graphics");
+                Assert.Contains("Campus Norrköping", host.Tap("TNM046"));
+                Assert.Contains("TNM046 Computer Graphics", host.Tap("Add"));
+
+                // Logging out wipes the phone's copy; logged in again, the schedule comes from the server.
+                host.Do("menu");
+                host.Tap("Log out");
+                host.Do("answer 1");
+                host.Tap("Log in");
+                Assert.Contains("TNM046 Computer Graphics", host.Tap("Schedule"));
+            }
+        }
+
+        [Fact]
+        public void SubscribingGivesTheLinkOfACalendarWithTheChosenCourseWhichTheScheduleShows()
+        {
+            using (var host = new HostSession(_Backend))
+            {
+                host.Tap("Log in");
+                host.Tap("Schedule");
+                host.Tap("Show all");
+                Assert.Contains("Choose course", host.Tap("TATA24"));
+                host.Do("toggle " + host.Number("switch"));
+                host.Do("back");
+                host.Tap("Subscribe to schedule");
+                var page = host.Tap("To Google Calendar");
+
+                var link = new Uri(Regex.Match(page, @"https://schedule-proxy\.example/[^""\s]+").Value);
+                var request = new HttpRequestMessage(HttpMethod.Get, _Backend.Address + link.PathAndQuery);
+                request.Headers.Host = link.Host;
+                var calendar = new HttpClient().Send(request).Content.ReadAsStringAsync().Result;
+                Assert.Contains("SUMMARY:TATA24 Linear Algebra, Lecture", calendar);
+                Assert.DoesNotContain("TDDE10", calendar);
+
+                // The closest lessons of the chosen courses (the app keeps the schedule it fetched for 10 minutes).
+                host.Do("menu");
+                host.Tap("Schedule");
+                Assert.Matches(@"(TATA24 Linear Algebra|TNM046 Computer Graphics), (Lecture|Lesson|Lab)\n\d\d:\d\d - ", host.Tap("To schedule"));
+            }
+        }
+
+        [Fact]
+        public void StudyResultsShowGradesAndTheSettingLimitsTheLatestResults()
+        {
+            using (var host = new HostSession(_Backend))
+            {
+                host.Tap("Log in");
+                var results = host.Tap("Study results");
+                Assert.Contains("TATA41 Calculus in One Variable 1", results);
+                Assert.Contains("TATA24 Assignment", results);
+
+                host.Tap("Settings");
+                host.Do("pick " + host.Number("picker") + " 1");
+                results = host.Tap("Close");
+                Assert.Contains("TDDE10 Laboratory work", results);
+                Assert.DoesNotContain("TATA24 Assignment", results);
+            }
+        }
+
+        [Fact]
+        public void ARoomBookedFromTheFilteredListIsListedRebookedAndUnbooked()
+        {
+            using (var host = new HostSession(_Backend))
+            {
+                host.Tap("Log in");
+                Assert.Contains("Choose one campus or some buildings.", host.Tap("Room booking"));
+                host.Tap("Valla");
+                host.Do("toggle 1"); // the whole campus
+                host.Tap("Search");
+                host.Tap("A302");
+                host.Tap("Book");
+                Assert.Contains("You have booked A302", host.Screen);
+                Assert.Contains("B204", host.Do("answer 1"));
+
+                host.Tap("B204");
+                host.Tap("16:00");
+                host.Tap("Rebook");
+                Assert.Contains("13:00-17:00", host.Do("answer 1"));
+
+                host.Tap("A302");
+                Assert.Contains("You have unbooked A302.", host.Tap("Unbook"));
+                var bookings = host.Do("answer 1");
+                Assert.Contains("B204", bookings);
+                Assert.DoesNotContain("A302", bookings);
+            }
+        }
+    }
+}
