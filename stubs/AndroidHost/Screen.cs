@@ -8,6 +8,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Acr.UserDialogs;
 using PriroBex.Core.Presentation.CustomViews;
 using Xamarin.Forms;
@@ -33,6 +34,7 @@ namespace PriroBex.Droid
         static readonly ConditionalWeakTable<ListView, HashSet<object>> AppearedItems = new ConditionalWeakTable<ListView, HashSet<object>>();
         static readonly ConditionalWeakTable<WebView, WebViewLoader.State> WebViews = new ConditionalWeakTable<WebView, WebViewLoader.State>();
         static readonly List<Action> Appearing = new List<Action>();
+        static readonly ConditionalWeakTable<NavigationPage, object> Popping = new ConditionalWeakTable<NavigationPage, object>();
         static List<Page> _Shown = new List<Page>();
         static bool _Changed;
 
@@ -90,6 +92,21 @@ namespace PriroBex.Droid
             return (string.Join("\n", o) + "\n", _Changed);
         }
 
+        // As Android's navigation renderer, a pop shows the page below (Appearing) before the pop's task completes.
+        static void Pop(object sender, NavigationRequestedEventArgs args)
+        {
+            var stack = ((NavigationPage)sender).Navigation.NavigationStack;
+            async Task<bool> Shown()
+            {
+                await Task.Yield();
+                args.Page.SendDisappearing();
+                stack[stack.Count - 2].SendAppearing();
+                return true;
+            }
+            if (stack.Count > 1 && stack.Last() == args.Page)
+                args.Task = Shown();
+        }
+
         // Pages that stop or start being shown get Disappearing/Appearing, as the renderers send them.
         static void UpdateShown(Page top)
         {
@@ -99,6 +116,8 @@ namespace PriroBex.Droid
                 if (page == null || shown.Contains(page))
                     return;
                 shown.Add(page);
+                if (page is NavigationPage navigation && Popping.TryAdd(navigation, null))
+                    ((INavigationPageController)navigation).PopRequested += Pop;
                 if (page is FlyoutPage flyout)
                 {
                     Add(flyout.Flyout);
@@ -143,7 +162,7 @@ namespace PriroBex.Droid
             {
                 case Label x: Text(o, x.FormattedText?.ToString() ?? x.Text); break;
                 case ListButton x: Text(o, x.Text); break; // not clickable on Android: the row gets the tap
-                case Button x: Control(o, x, "button: " + x.Text); break;
+                case Button x: Control(o, x, "button: " + x.Text + ((x.ImageSource as FileImageSource)?.File is string image ? " (" + image + ")" : "")); break;
                 case Entry x: Control(o, x, "entry: " + Quote(x.IsPassword ? new string('*', x.Text?.Length ?? 0) : x.Text, x.Placeholder)); break;
                 case Editor x: Control(o, x, "editor: " + Quote(x.Text, x.Placeholder)); break;
                 case SearchBar x: Control(o, x, "search: " + Quote(x.Text, x.Placeholder)); break;

@@ -29,5 +29,8 @@ Exams.Map(api, authApi);
 Campusbuss.Map(api);
 CourseEvaluations.Map(authApi);
 RequestLog.Map(api);
+Schedule.Map(app, authApi);
+StudentServices.Map(authApi);
+RoomBooking.Map(authApi);
 authApi.MapFallback("{**path}", () => Results.NotFound());
 app.Run();
