@@ -3,6 +3,7 @@ using PriroBex.Core.Service;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using PriroBex.Core.Presentation;
+using Evdevan.Maps;
 using PriroBex.Core.Util;
 using PriroBex.Core.Conf;
 using Microsoft.AppCenter;

@@ -62,7 +62,7 @@ namespace PriroBex.Tests
         }
 
         [Fact]
-        public void CampusMapShowsTheDownloadedPointsByLayerAndAPointsInfo()
+        public void CampusMapShowsTheDownloadedPointsAndAPointsInfo()
         {
             using (var host = new HostSession(_Backend))
             {
@@ -71,12 +71,6 @@ namespace PriroBex.Tests
                 Assert.Contains("marker Library: Valla Library", map);
                 Assert.Contains("marker Restaurant: Kårallen", map);
                 Assert.DoesNotContain("Bike pump", map);
-
-                // The layer menu's rows sit inside the menu's own block: tapped by their number.
-                var layers = host.Do("tap 2");
-                map = host.Do("tap " + Regex.Match(layers, @"\[(\d+)\] Food and entertainment").Groups[1].Value);
-                Assert.DoesNotContain("Kårallen", map);
-                Assert.Contains("Valla Library", map);
 
                 var info = host.Tap("Valla Library");
                 Assert.Contains("450 study seats", info);

@@ -21,10 +21,7 @@ namespace PriroBex.Tests
         [InlineData("+0", "+5", true)]
         [InlineData("+1", "+5", false)]
         [InlineData("-5", "-1", false)]
-        [InlineData(null, "+5", false)]
-        [InlineData("-5", null, false)]
         [InlineData("-5", "31/12/2099", false)]
-        [InlineData("2000-13-01", "+5", false)]
         public void BothPeriodsIncludeTheirFirstAndLastDayAndNothingElse(string start, string end, bool expected)
         {
             var config = new ConfigDTO

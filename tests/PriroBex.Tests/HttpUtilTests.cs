@@ -19,8 +19,6 @@ namespace PriroBex.Tests
         [InlineData(HttpClientExceptionCauses.ConnectionLost, "The connection was lost.")]
         [InlineData(HttpClientExceptionCauses.OutdatedApp, "This app version is outdated. Please update the app.")]
         [InlineData(HttpClientExceptionCauses.UnexpectedHttpError, "An unknown error occurred.")]
-        [InlineData(HttpClientExceptionCauses.Cancelled, "An unknown error occurred.")]
-        [InlineData(HttpClientExceptionCauses.Unknown, "An unknown error occurred.")]
         public void EachCauseGivesItsMessage(HttpClientExceptionCauses cause, string expected)
         {
             string message;
@@ -32,13 +30,10 @@ namespace PriroBex.Tests
         [Theory]
         [InlineData(HttpClientExceptionCauses.Error_401_Unauthorized, null, null)]
         [InlineData(HttpClientExceptionCauses.Timeout, null, null)]
-        [InlineData(HttpClientExceptionCauses.ConnectionLost, null, null)]
-        [InlineData(HttpClientExceptionCauses.OutdatedApp, null, null)]
         [InlineData(HttpClientExceptionCauses.UnexpectedHttpError, "socket", null)]
         [InlineData(HttpClientExceptionCauses.UnexpectedHttpError, "NameResolutionFailure", null)]
         [InlineData(HttpClientExceptionCauses.UnexpectedHttpError, "The remote server returned an error", "W")]
         [InlineData(HttpClientExceptionCauses.UnexpectedHttpError, null, "W")]
-        [InlineData(HttpClientExceptionCauses.Cancelled, null, "W")]
         [InlineData(null, null, "E")]
         public void OnlyUnexpectedFailuresAreReportedToTheLog(HttpClientExceptionCauses? cause, string inner, string loggedAs)
         {

@@ -40,7 +40,10 @@ namespace PriroBex.Tests
                 Assert.Contains("Log out", menu);
                 Assert.Contains("Room booking", menu);
 
-                Assert.Contains("Welcome, Anna!", host.Do("menu"));
+                var home = host.Do("menu");
+                Assert.Contains("Welcome, Anna!", home);
+                Assert.Contains("Welcome to a new term", home);
+                Assert.DoesNotContain("Registration for re-exams is closed", home);
             }
         }
 

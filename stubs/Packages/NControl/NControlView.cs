@@ -10,13 +10,7 @@ namespace NControl.Abstractions
     {
         public Action<ICanvas, NGraphics.Rect> DrawingFunction { get; set; }
 
-        // Called by a host that renders the view.
-        public void Draw(ICanvas canvas, NGraphics.Rect rect)
-        {
-            DrawingFunction?.Invoke(canvas, rect);
-        }
-
-        // Nothing to redraw here: a rendering host calls Draw again when it renders.
+        // Nothing to redraw here: no renderer draws the view.
         public void Invalidate()
         {
         }

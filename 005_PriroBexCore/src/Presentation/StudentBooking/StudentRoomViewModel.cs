@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PriroBex.Core.Model;
 using PriroBex.Core.Service;
 using PriroBex.Core.Presentation.StudentBooking;
+using Evdevan.Maps;
 using PriroBex.Core.Util;
 using Xamarin.Forms;
 

@@ -1,3 +1,4 @@
+using Evdevan.Maps;
 
 namespace PriroBex.Maps.ViewModel
 {
