@@ -133,8 +133,8 @@ namespace PriroBex.Tests
                 host.Do("back");
 
                 host.Tap("Change language");
-                host.Do("answer OK");
-                Assert.Contains("Välkommen! Här är några saker att ordna under dina första veckor.", host.Tap("New student?"));
+                Assert.Contains("Inställningar", host.Do("answer OK"));
+                Assert.Contains("Välkommen! Här är några saker att ordna under dina första veckor.", host.Tap("Ny student?"));
             }
         }
 

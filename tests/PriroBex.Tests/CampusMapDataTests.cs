@@ -26,9 +26,9 @@ namespace PriroBex.Tests
         }
 
         [Theory]
-        [InlineData("sv", "Biblioteket", "Studentservice", "Kaféet", "Hållplats")]
-        [InlineData("en", "The library", "Student services", "The café", "Bus stop")]
-        public void TheEmbeddedCampusPointsCarryTheirLayerPositionIconTitleAndFacilities(string language, string library, string desk, string cafe, string bus)
+        [InlineData("sv", "Biblioteket", "Studentservice", "Kaféet", "Hållplats", "300 studieplatser", "2 lunchrum, 6 mikrovågsugnar")]
+        [InlineData("en", "The library", "Student services", "The café", "Bus stop", "300 study seats", "2 lunchrooms, 6 microwaves")]
+        public void TheEmbeddedCampusPointsCarryTheirLayerPositionIconTitleAndFacilities(string language, string library, string desk, string cafe, string bus, string seats, string kitchen)
         {
             var points = PointsIn(language, () => ServiceFactory.Instance.SimpleMapService.GetPointsAsync().Result);
 
@@ -36,7 +36,7 @@ namespace PriroBex.Tests
             Assert.Equal(new[] { library, desk, cafe, bus }, points.Select(p => p.Title));
             Assert.Equal(new[] { "Studies", "Administrative", "FoodAndEntertainment", "Other" }, points.Select(p => p.Layers.Single()));
             Assert.Equal(new[] { LMPointIcon.Library, LMPointIcon.Info, LMPointIcon.Coffee, LMPointIcon.Bus }, points.Select(p => p.Icon));
-            Assert.Equal(new[] { "300 study seats", "", "2 lunchrooms, 6 microwaves", "" }, points.Select(p => p.Subtitle));
+            Assert.Equal(new[] { seats, "", kitchen, "" }, points.Select(p => p.Subtitle));
             Assert.Equal(58.3980, points[0].Latitude);
             Assert.Equal(15.5762, points[0].Longitude);
             Assert.Equal(58.3969, points[3].Latitude);
