@@ -115,11 +115,19 @@ namespace PriroBex.Droid
         public void OpenPdfFile(string filename, string filepath, string openPdfFileLocalizedAction, Action<Exception> errorAction) =>
             Host.Note(openPdfFileLocalizedAction + ": open PDF " + filename + " (" + filepath + ")");
 
-        // A console has no calendars.
-        public List<Calendar> GetCalendars() => new List<Calendar>();
+        // The phone's one calendar, primary; its events are kept in calendar.jsonl in the data folder, one a line.
+        static readonly string CalendarPath = Path.Combine(Host.DataFolder, "calendar.jsonl");
+        static readonly AndroidCalendar PhoneCalendar = new AndroidCalendar { CalendarId = 1, CalendarName = "Phone", IsPrimary = true };
 
-        public AddCalendarEventResult AddCalendarAllDayEvent(Calendar selectedCalendar, string title, string description, DateTime start) =>
-            new AddCalendarEventResult { StartDate = start, Error = "No calendar found." };
+        public List<Calendar> GetCalendars() => new List<Calendar> { PhoneCalendar };
+
+        public AddCalendarEventResult AddCalendarAllDayEvent(Calendar selectedCalendar, string title, string description, DateTime start)
+        {
+            if ((selectedCalendar as AndroidCalendar)?.CalendarId != PhoneCalendar.CalendarId)
+                return new AddCalendarEventResult { StartDate = start, Error = "No calendar found." };
+            File.AppendAllText(CalendarPath, JsonConvert.SerializeObject(new { Start = start.ToString("yyyy-MM-dd"), AllDay = true, Title = title, Description = description }) + "\n");
+            return new AddCalendarEventResult { Success = true, CalendarName = PhoneCalendar.CalendarName, StartDate = start, AndroidEventId = File.ReadLines(CalendarPath).Count() };
+        }
 
         public void OpenCalendarAppAt(AddCalendarEventResult result) => Host.Note("open calendar at " + result.StartDate?.ToString("yyyy-MM-dd"));
 

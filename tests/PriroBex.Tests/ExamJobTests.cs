@@ -84,6 +84,12 @@ namespace PriroBex.Tests
                 Assert.Contains("Unregister from TDDD12 TEN1", host.Tap("Unregister"));
                 Assert.Contains("You are unregistered.", host.Do("answer Unregister"));
                 Assert.Contains("button: Register", host.Do("answer OK"));
+
+                // Before its registration opens, an exam is put in the phone's calendar as a reminder.
+                host.Do("back");
+                host.Tap("Registration opens");
+                Assert.Contains("'Phone'", host.Tap("Reminder"));
+                Assert.Contains("* open calendar at ", host.Do("answer OK"));
             }
         }
 
