@@ -1,6 +1,7 @@
 // Stand-in for what Xamarin.Forms' Android renderers put on the phone's screen: prints the page the user sees as text
 // and numbers what can be used; shows alerts, action sheets, prompts and the UserDialogs loading dialog; and, as the
-// renderers do, raises page and list-row appearing, enables the shown pages and starts WebView loads.
+// renderers do, raises page and list-row appearing, enables the shown pages, reports scroll requests finished and
+// starts WebView loads.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +36,7 @@ namespace PriroBex.Droid
         static readonly ConditionalWeakTable<WebView, WebViewLoader.State> WebViews = new ConditionalWeakTable<WebView, WebViewLoader.State>();
         static readonly List<Action> Appearing = new List<Action>();
         static readonly ConditionalWeakTable<NavigationPage, object> Popping = new ConditionalWeakTable<NavigationPage, object>();
+        static readonly ConditionalWeakTable<ScrollView, object> Scrolling = new ConditionalWeakTable<ScrollView, object>();
         static List<Page> _Shown = new List<Page>();
         static bool _Changed;
 
@@ -204,6 +206,11 @@ namespace PriroBex.Droid
                     }
                     break;
                 case Xamarin.Forms.Maps.Map x: _Changed |= Maps.Show(x, o); break;
+                case ScrollView x:
+                    // As Android's scroll view renderer, a scroll request is done at once and reported finished.
+                    if (Scrolling.TryAdd(x, null))
+                        x.ScrollToRequested += (sender, args) => ((IScrollViewController)sender).SendScrollFinished();
+                    goto default;
                 default:
                     foreach (var child in ((IElementController)element).LogicalChildren)
                         Walk(child, o);

@@ -114,7 +114,7 @@ static class RoomBooking
             return ("ErrorRoomNotBookableAfter22", $"Rummet kan inte bokas efter {Config("BookingNotAfterHourOfDay")}.", $"The room cannot be booked after {Config("BookingNotAfterHourOfDay")}.");
         if (start < DateTime.Now)
             return old == null ? ("ErrorTooLateToBook", "Tiden har redan passerat.", "The time has already passed.") : ("ErrorTooLateToRebook", "Tiden har redan passerat.", "The time has already passed.");
-        if (start.Date >= DateTime.Today.AddDays(Config("NumberOfForwardBookingDays")))
+        if (start.Date > DateTime.Today.AddDays(Config("NumberOfForwardBookingDays")))
             return ("ErrorTooEarlyToBook14D", $"Du kan boka högst {Config("NumberOfForwardBookingDays")} dagar framåt.", $"You can book at most {Config("NumberOfForwardBookingDays")} days ahead.");
         if ((end - start).TotalHours > maxHours)
             return ("ErrorBookingShouldBeMax4H", $"En bokning får vara högst {maxHours} timmar.", $"A booking may be at most {maxHours} hours.");
@@ -139,7 +139,7 @@ static class RoomBooking
     {
         var dto = room.DeepClone().AsObject();
         var length = Math.Max(q?.BookingLength ?? 1, 1);
-        var slots = Enumerable.Range(0, Config("NumberOfForwardBookingDays")).Select(d => DateTime.Today.AddDays(d))
+        var slots = Enumerable.Range(0, Config("NumberOfForwardBookingDays") + 1).Select(d => DateTime.Today.AddDays(d))
             .SelectMany(day => Enumerable.Range(Config("BookingNotBeforeHourOfDay"), Config("BookingNotAfterHourOfDay") - Config("BookingNotBeforeHourOfDay")).Select(h => day.AddHours(h)))
             .Select(start =>
             {

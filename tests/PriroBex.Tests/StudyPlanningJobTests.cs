@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -93,8 +94,11 @@ namespace PriroBex.Tests
                 host.Do("toggle 1"); // the whole campus
                 host.Tap("Search");
                 host.Tap("A302");
+                // Show all adds the days after the third, up to the filter's last; a slot on that day is booked.
+                host.Tap("Show all");
+                host.Do("tap " + Regex.Match(host.Screen, @"\[(\d+)\] 20:00\n", RegexOptions.RightToLeft).Groups[1].Value);
                 host.Tap("Book");
-                Assert.Contains("You have booked A302", host.Screen);
+                Assert.Contains("You have booked A302 on " + DateTime.Today.AddDays(14).ToString("ddd d MMM", new CultureInfo("en-US")), host.Screen);
                 Assert.Contains("B204", host.Do("answer 1"));
 
                 host.Tap("B204");
