@@ -31,7 +31,7 @@ static class Schedule
                 .Select(g => new[] { g }.Concat(Children(g)).Select(Group).ToArray()), offset, limit));
         authApi.MapGet("/schedule/v1/myscheduleurl", (HttpContext context) =>
             new { ScheduleUrl = Keys.GetOrAdd(Store.User(context)!, _ => Convert.ToHexString(RandomNumberGenerator.GetBytes(16))) });
-        authApi.MapGet("/schedule/v1/schedule", (HttpContext context) => Store.G(Events(Store.User(context)!).Select(e => new
+        authApi.MapGet("/schedule/v1/schedule", (HttpContext context) => Store.G(Events(Store.User(context)!).Where(e => e.End > DateTime.Now).Select(e => new
         {
             Start = e.Start.ToString("yyyy-MM-ddTHH:mm:sszzz"), End = e.End.ToString("yyyy-MM-ddTHH:mm:sszzz"), e.Summary, e.Location, e.Description
         }).ToList(), new { }));

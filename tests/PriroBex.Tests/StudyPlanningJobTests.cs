@@ -58,6 +58,10 @@ namespace PriroBex.Tests
                 Assert.Contains("SUMMARY:TATA24 Linear Algebra, Lecture", calendar);
                 Assert.DoesNotContain("TDDE10", calendar);
 
+                // Home shows the current or next lesson: its time has a note (ongoing, in, tomorrow, date), an ended one has none.
+                host.Do("menu");
+                Assert.Matches(@", (Lecture|Lesson|Lab)\n\d\d:\d\d - \d\d:\d\d \S", host.Tap("Home"));
+
                 // The closest lessons of the chosen courses (the app keeps the schedule it fetched for 10 minutes).
                 host.Do("menu");
                 host.Tap("Schedule");
