@@ -34,7 +34,9 @@ namespace PriroBex.Tests
                 Assert.Contains("Valla – US – Norrköping", timetable);
                 Assert.Contains("06:48", timetable);
                 host.Do("back");
-                Assert.Contains("The campus bus runs between Valla, US and Norrköping.", host.Tap("Info"));
+                var info = host.Tap("Info");
+                Assert.Contains("The campus bus runs between Valla, US and Norrköping.", info);
+                Assert.Contains("Read more about the campus bus", info);
             }
         }
 
