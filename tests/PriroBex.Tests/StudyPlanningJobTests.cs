@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -57,6 +58,10 @@ namespace PriroBex.Tests
                 Assert.Contains("SUMMARY:TATA24 Linear Algebra, Lecture", calendar);
                 Assert.DoesNotContain("TDDE10", calendar);
 
+                // Home shows the current or next lesson: its time has a note (ongoing, in, tomorrow, date), an ended one has none.
+                host.Do("menu");
+                Assert.Matches(@", (Lecture|Lesson|Lab)\n\d\d:\d\d - \d\d:\d\d \S", host.Tap("Home"));
+
                 // The closest lessons of the chosen courses (the app keeps the schedule it fetched for 10 minutes).
                 host.Do("menu");
                 host.Tap("Schedule");
@@ -93,8 +98,11 @@ namespace PriroBex.Tests
                 host.Do("toggle 1"); // the whole campus
                 host.Tap("Search");
                 host.Tap("A302");
+                // Show all adds the days after the third, up to the filter's last; a slot on that day is booked.
+                host.Tap("Show all");
+                host.Do("tap " + Regex.Match(host.Screen, @"\[(\d+)\] 20:00\n", RegexOptions.RightToLeft).Groups[1].Value);
                 host.Tap("Book");
-                Assert.Contains("You have booked A302", host.Screen);
+                Assert.Contains("You have booked A302 on " + DateTime.Today.AddDays(14).ToString("ddd d MMM", new CultureInfo("en-US")), host.Screen);
                 Assert.Contains("B204", host.Do("answer 1"));
 
                 host.Tap("B204");
