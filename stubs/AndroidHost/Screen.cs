@@ -76,9 +76,11 @@ namespace PriroBex.Droid
                     + (flyout == null ? "" : flyout.IsPresented ? "   (menu open)" : "   [menu]")
                     + (path.OfType<NavigationPage>().Any(n => n.StackDepth > 1) ? "   [back]" : "")
                     + (Host.App.NavigationProxy.ModalStack.Count > 0 ? "   (modal)" : ""));
+                // A toolbar item shows its icon on the phone where it has one: its file name follows the text.
                 var tools = path.SelectMany(p => p.ToolbarItems).ToList();
                 if (tools.Count > 0)
-                    o.Add("toolbar: " + string.Join("   ", tools.Select(t => t.IsEnabled ? Number(new Usable { Item = t }) + t.Text : t.Text + " (disabled)")));
+                    o.Add("toolbar: " + string.Join("   ", tools.Select(t => (t.IsEnabled ? Number(new Usable { Item = t }) + t.Text : t.Text + " (disabled)")
+                        + (t.IconImageSource is FileImageSource icon ? " (" + icon.File + ")" : ""))));
                 o.Add(new string('-', 72));
                 Walk(page, o);
             }
