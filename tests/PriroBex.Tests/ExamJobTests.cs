@@ -70,7 +70,7 @@ namespace PriroBex.Tests
         }
 
         [Fact]
-        public void RegisterForAnExamThenUnregisterFromIt()
+        public void RegisterForAnExamThenUnregisterFromItAndPreBookAFullOne()
         {
             using (var host = new HostSession(_Backend))
             {
@@ -84,6 +84,16 @@ namespace PriroBex.Tests
                 Assert.Contains("Unregister from TDDD12 TEN1", host.Tap("Unregister"));
                 Assert.Contains("You are unregistered.", host.Do("answer Unregister"));
                 Assert.Contains("button: Register", host.Do("answer OK"));
+
+                // TATA24 is full and has no computers to lend: the pre-booking page shows the aids' count and no loan.
+                host.Do("back");
+                host.Tap("TATA24");
+                Assert.Contains("The exam is full.", host.Tap("Register"));
+                Assert.Contains("Your pre-booking for TATA24 TEN1 has been sent.", host.Do("answer Send to the examination service office"));
+                host.Do("answer OK");
+                var preBooking = host.Tap("Close");
+                Assert.Matches(@"Special needs\n *\(0/4\)", preBooking);
+                Assert.DoesNotMatch("Borrow a computer|switch", preBooking);
             }
         }
 
