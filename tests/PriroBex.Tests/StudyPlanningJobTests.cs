@@ -22,7 +22,8 @@ namespace PriroBex.Tests
             {
                 host.Tap("Log in");
                 host.Tap("Schedule");
-                host.Do("tap 2"); // the courses' search button, first under the toolbar
+                Assert.Contains("Search by course code or course name.", host.Do("tap 2")); // the courses' search button, first under the toolbar
+                Assert.Contains("No courses found.", host.Do("type " + host.Number("search:") + " zzzz"));
                 host.Do("type " + host.Number("search:") + " graphics");
                 Assert.Contains("Campus Norrköping", host.Tap("TNM046"));
                 Assert.Contains("TNM046 Computer Graphics", host.Tap("Add"));
@@ -71,6 +72,7 @@ namespace PriroBex.Tests
             {
                 host.Tap("Log in");
                 var results = host.Tap("Study results");
+                Assert.Matches(@"Latest results\n(.*\n)*Unfinished courses\n(.*\n)*Completed courses\n", results);
                 Assert.Contains("TATA41 Calculus in One Variable 1", results);
                 Assert.Contains("TATA24 Assignment", results);
 
