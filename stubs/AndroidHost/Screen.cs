@@ -80,7 +80,7 @@ namespace PriroBex.Droid
                 var tools = path.SelectMany(p => p.ToolbarItems).ToList();
                 if (tools.Count > 0)
                     o.Add("toolbar: " + string.Join("   ", tools.Select(t => (t.IsEnabled ? Number(new Usable { Item = t }) + t.Text : t.Text + " (disabled)")
-                        + (t.IconImageSource is FileImageSource icon ? " (" + icon.File + ")" : ""))));
+                        + (t.IconImageSource is FileImageSource icon && !string.IsNullOrEmpty(icon.File) ? " (" + icon.File + ")" : ""))));
                 o.Add(new string('-', 72));
                 Walk(page, o);
             }
