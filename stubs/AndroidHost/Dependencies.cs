@@ -123,10 +123,8 @@ namespace PriroBex.Droid
 
         public AddCalendarEventResult AddCalendarAllDayEvent(Calendar selectedCalendar, string title, string description, DateTime start)
         {
-            if ((selectedCalendar as AndroidCalendar)?.CalendarId != PhoneCalendar.CalendarId)
-                return new AddCalendarEventResult { StartDate = start, Error = "No calendar found." };
             File.AppendAllText(CalendarPath, JsonConvert.SerializeObject(new { Start = start.ToString("yyyy-MM-dd"), AllDay = true, Title = title, Description = description }) + "\n");
-            return new AddCalendarEventResult { Success = true, CalendarName = PhoneCalendar.CalendarName, StartDate = start, AndroidEventId = File.ReadLines(CalendarPath).Count() };
+            return new AddCalendarEventResult { Success = true, CalendarName = PhoneCalendar.CalendarName, StartDate = start };
         }
 
         public void OpenCalendarAppAt(AddCalendarEventResult result) => Host.Note("open calendar at " + result.StartDate?.ToString("yyyy-MM-dd"));
