@@ -60,7 +60,7 @@ namespace Evdevan.Campusbuss.Client
 
         public static string StripHtml(string input)
         {
-            return Regex.Replace(input, "<.*?>", String.Empty);
+            return input == null ? null : Regex.Replace(input, "<.*?>", String.Empty);
         }
 
         #endregion
