@@ -151,8 +151,11 @@ namespace PriroBex.Core.DataAccess
         {
             await ConfigDao.CleanOnLogoutAsync();
             await CourseEvaluationDao.CleanOnLogoutAsync();
+            await NewsDao.CleanOnLogoutAsync();
+            await NewStudentDao.CleanOnLogoutAsync();
             await RoomBookingDao.CleanOnLogoutAsync();
             await ScheduleDao.CleanOnLogoutAsync();
+            await StudentServicesDao.CleanOnLogoutAsync();
             await TALEventDao.CleanOnLogoutAsync();
             await TALSpecialNeedSemestersDao.CleanOnLogoutAsync();
         }
