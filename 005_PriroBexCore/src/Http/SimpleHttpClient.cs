@@ -35,7 +35,7 @@ namespace PriroBex.Core.Http
                 var first = true;
                 foreach (var kvp in urlParams)
                 {
-                    builder.AppendFormat(first ? "{0}={1}" : "&{0}={1}", Uri.EscapeUriString(kvp.Key), Uri.EscapeUriString(kvp.Value));
+                    builder.AppendFormat(first ? "{0}={1}" : "&{0}={1}", Uri.EscapeDataString(kvp.Key), Uri.EscapeDataString(kvp.Value));
                     first = false;
                 }
                 queryString = builder.ToString();
