@@ -253,11 +253,11 @@ namespace PriroBex.Core.Model
 		{
 			if (me == null)  
 			{
-				return false;
+				return true;
 			}
 
-			return (me.CourseEvents != null && me.CourseEvents.Count > 0) 
-				|| (me.StudentGroups != null && me.StudentGroups.Count > 0);
+			return !((me.CourseEvents != null && me.CourseEvents.Count > 0) 
+				|| (me.StudentGroups != null && me.StudentGroups.Count > 0));
 
 		}
 
