@@ -17,6 +17,8 @@ namespace PriroBex.Core.Presentation
 
         private async void LoadAsync()
         {
+            try
+            {
             if (Device.RuntimePlatform == Device.Android)
             {
                 await System.Threading.Tasks.Task.Delay(300);    
@@ -46,6 +48,11 @@ namespace PriroBex.Core.Presentation
             };
 
             _WebView.Source = new HtmlWebViewSource { Html = html };
+            }
+            catch (Exception ex)
+            {
+                PriroBex.Core.Util.ReportUtil.Report(ex, PriroBex.Core.Util.Severity.Error);
+            }
         }
     }
 }
