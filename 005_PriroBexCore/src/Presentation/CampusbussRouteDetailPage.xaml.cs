@@ -75,7 +75,10 @@ namespace PriroBex.Core.Presentation
 
 			if (visibleView == VisibleView.ResultView)
 			{
-				_RootViewLayout.Children.Add(_ResultViewLayout);
+				if (!_RootViewLayout.Children.Contains(_ResultViewLayout))
+				{
+					_RootViewLayout.Children.Add(_ResultViewLayout);
+				}
 			}
 			else {
 				_RootViewLayout.Children.Remove(_ResultViewLayout);
