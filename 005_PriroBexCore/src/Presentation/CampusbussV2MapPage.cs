@@ -27,6 +27,8 @@ namespace PriroBex.Core.Presentation
 
         private bool _TimerLaunched; //true when tasks are launched
 
+        private int _PollGeneration; //identifies the most recently launched polling loop
+
         private CampusbussV2Config _campusbussV2Config;
 
         private string[] _TimeTableHeaderTexts = new string[0];
@@ -174,6 +176,7 @@ namespace PriroBex.Core.Presentation
 
         private async Task LaunchTimerAsync()
         {
+            var generation = ++_PollGeneration;
             _StopPolling = false;
 
             //initial load of configuration
@@ -194,7 +197,7 @@ namespace PriroBex.Core.Presentation
                 //wait so that each round takes at least 2s
                 await Task.Delay((int)Math.Max(1, 2000 - sw.ElapsedMilliseconds));
             }
-            while (!_StopPolling); //repeat until polling is stopped
+            while (!_StopPolling && generation == _PollGeneration); //repeat until polling is stopped or a newer loop has started
         }
 
         private async Task LoadConfigAsync()
