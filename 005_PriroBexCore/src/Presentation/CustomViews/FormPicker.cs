@@ -8,8 +8,13 @@ namespace PriroBex.Core.Presentation.CustomViews
         {
         }
 
-        public TextAlignment HorizontalTextAlignment { get; set; } = TextAlignment.End;
+        public TextAlignment HorizontalTextAlignment
+        {
+            get { return (TextAlignment)GetValue(HorizontalTextAlignmentProperty); }
+            set { SetValue(HorizontalTextAlignmentProperty, value); }
+        }
 
-        public static readonly BindableProperty HorizontalTextAlignmentProperty;
+        public static readonly BindableProperty HorizontalTextAlignmentProperty =
+            BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(FormPicker), TextAlignment.End);
     }
 }
