@@ -34,7 +34,7 @@ namespace PriroBex.Tests
                 Assert.Contains("Valla – US – Norrköping", timetable);
                 Assert.Contains("06:48", timetable);
                 host.Do("back");
-                var info = host.Tap("Info");
+                var info = host.Tap("ic_info_outline_white.png");
                 Assert.Contains("The campus bus runs between Valla, US and Norrköping.", info);
                 Assert.Contains("Read more about the campus bus", info);
             }

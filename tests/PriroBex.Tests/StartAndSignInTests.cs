@@ -42,6 +42,7 @@ namespace PriroBex.Tests
 
                 var home = host.Do("menu");
                 Assert.Contains("Welcome, Anna!", home);
+                Assert.Contains("Log out (logout.png)", home);
                 Assert.Contains("Welcome to a new term", home);
                 Assert.DoesNotContain("Registration for re-exams is closed", home);
             }

@@ -44,7 +44,10 @@ namespace PriroBex.Core.Presentation
 			if (ServiceFactory.Instance.AuthenticationService.IsLoggedIn())
 			{
 				ToolbarItems.Remove(loginToolbarItem);
-				ToolbarItems.Contains(logoutToolbarItem);
+				if (!ToolbarItems.Contains(logoutToolbarItem))
+				{
+					this.ToolbarItems.Add(logoutToolbarItem);
+				}
 			} else
 			{
 				ToolbarItems.Remove(logoutToolbarItem);

@@ -54,7 +54,7 @@ namespace PriroBex.Tests
         /// <summary>The number the screen gives the usable element whose text holds the given words.</summary>
         public int Number(string text)
         {
-            var blocks = Regex.Matches(Screen, @"\[(\d+)\][^\n]*(\n {4,}[^\n]*)*");
+            var blocks = Regex.Matches(Screen, @"\[(\d+)\]((?!\s+\[\d+\])[^\n])*(\n {4,}[^\n]*)*");
             var block = blocks.LastOrDefault(m => m.Value.Contains(text))
                 ?? throw new InvalidOperationException("nothing usable says '" + text + "' on\n" + Screen);
             return int.Parse(block.Groups[1].Value);
