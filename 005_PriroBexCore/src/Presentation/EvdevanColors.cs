@@ -172,7 +172,7 @@ namespace PriroBex.Core.Presentation
 				case TargetPlatform.iOS:
 					return IOS_TEXT_GREY;
 				case TargetPlatform.Android:
-					return DROID_TEXT_LIGHTGRAY;
+					return DROID_TEXT_GRAY;
 				case TargetPlatform.WinPhone:
 					return Color.Black;
 				default:
