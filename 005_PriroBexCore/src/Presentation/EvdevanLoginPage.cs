@@ -304,7 +304,7 @@ namespace PriroBex.Core.Presentation
 
 				await OnRequestAccessTokenSuccessAsync(data);
 			}
-			catch (AuthException e)
+			catch (Exception e)
 			{
 				_Progress = 1;
 				_ProgressBar.ProgressTo(_Progress, 250, Easing.CubicInOut).Forget();
