@@ -86,7 +86,10 @@ namespace PriroBex.Core.Presentation
 		{
 			base.TouchesCancelled(points);
 
-			FadeIn();
+			if (IsEnabled)
+			{
+				FadeIn();
+			}
 
 			return true;
 		}
