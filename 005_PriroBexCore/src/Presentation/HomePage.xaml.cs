@@ -99,28 +99,25 @@ namespace PriroBex.Core.Presentation
 
 		private async Task LoadAsync(bool loggedIn = false, Task initTask = null)
 		{
-			if (!_IsLoading)
+			await LoadingLock.WaitAsync();
+			try
 			{
-				try
-				{
-					_IsLoading = true;
-					await LoadingLock.WaitAsync();
+				_IsLoading = true;
 
-					if (ServiceFactory.Instance.AuthenticationService.IsLoggedIn())
-					{
-						await LoadLoggedInViewAsync(loggedIn, initTask);
-					}
-					else
-					{
-						_LoadLoggedInViewSuccess = null;
-						LoadViewLogoutView();
-					}
-				}
-				finally
+				if (ServiceFactory.Instance.AuthenticationService.IsLoggedIn())
 				{
-					_IsLoading = false;
-					LoadingLock.Release();
+					await LoadLoggedInViewAsync(loggedIn, initTask);
 				}
+				else
+				{
+					_LoadLoggedInViewSuccess = null;
+					LoadViewLogoutView();
+				}
+			}
+			finally
+			{
+				_IsLoading = false;
+				LoadingLock.Release();
 			}
 		}
 
@@ -227,6 +224,11 @@ namespace PriroBex.Core.Presentation
 
 			bool errorLabelIsVisible = false;
 			UpdateLayoutWithError(fault, out errorLabelIsVisible);
+			if ((fault as HttpClientException)?.Cause == HttpClientExceptionCauses.Error_401_Unauthorized)
+			{
+				_LoadLoggedInViewSuccess = null;
+				return;
+			}
 			_LoggedInViewErrorLabel.IsVisible = errorLabelIsVisible;
 			_LoggedInViewHelloLabel.IsVisible = helloLabelIsVisible;
 
@@ -602,6 +604,7 @@ namespace PriroBex.Core.Presentation
 		void AddShortcutButtons()
 		{
 			// Add dynamic buttons based on enabled features.
+			_ShortcutsGridLayout.Children.Clear();
 
 			// This list stores the buttons to allow us
 			// to add them in a later step in any order we want.
