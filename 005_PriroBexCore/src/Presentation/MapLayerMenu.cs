@@ -305,6 +305,11 @@ namespace PriroBex.Core.Presentation
 			await layersMenuTask;
 			await hidingTaskBg;
 
+			if (showing)
+			{
+				return;
+			}
+
 			// Visibility is turned off only after both fades have finished, so neither view
 			// disappears in the middle of its animation.
 			_Background.IsVisible = false;
