@@ -51,6 +51,7 @@ namespace PriroBex.Core.Presentation
 			this.MainAbsolutLayout.Children.Add (this._LocationButton);
 			this.MainAbsolutLayout.Children.Add (this._CampusMenuBackground);
 			this.MainAbsolutLayout.Children.Add (this._CampusMenu);
+			this.ShowDisclaimer (disclaimerText);
 
 			this.Content = this.MainAbsolutLayout;
 		}
