@@ -303,8 +303,13 @@ namespace PriroBex.Core.Presentation
             // The backdrop fades out in half the panel's time.
             var hidingTaskBg = _Background.FadeTo(0, 125, Easing.CubicOut);
 
-            await hidingTask;
-            await hidingTaskBg;
+            var cancelled = await hidingTask;
+            cancelled |= await hidingTaskBg;
+
+            if (cancelled)
+            {
+                return;
+            }
 
             _Background.IsVisible = false;
             IsVisible = false;
