@@ -73,7 +73,11 @@ namespace PriroBex.Core.Presentation
 
             var viewModel = BindingContext as NewsViewModel;
 
-            Device.OpenUri(new Uri(viewModel.Link));
+            Uri uri;
+            if (Uri.TryCreate(viewModel.Link, UriKind.Absolute, out uri))
+            {
+                Device.OpenUri(uri);
+            }
             await Task.Delay(120);
 
             _LinkButton.IsEnabled = true;
