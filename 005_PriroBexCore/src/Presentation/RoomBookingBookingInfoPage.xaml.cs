@@ -571,6 +571,7 @@ namespace PriroBex.Core.Presentation
 			// Clearing removes every day section and the "Show all" button. The rebuild then shows
 			// only the first three days again, using the refreshed model stored in ViewModel.
 			_BookingTimeSlotsLayouts.Children.Clear();
+			_buildAvailabilitiesViewSecondInit = false;
 			_BookingTimeSlotsLayouts.Children.Add(_LoadingViewLayout);
 			await Task.Delay(30);
 			ViewModel = await Controller.RefreshAsync(ViewModel);
