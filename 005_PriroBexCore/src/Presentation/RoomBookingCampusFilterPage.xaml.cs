@@ -18,6 +18,7 @@ namespace PriroBex.Core.Presentation
 		private readonly RoomBookingConfig _config;
 		private readonly RoomBookingCampus _campus;
 		private bool _closing;
+		private bool _wherePanelInitialized;
 
 		public RoomBookingCampusFilterPage(RoomBookingConfig config, RoomBookingCampus campus, RoomBookingFilterViewModel viewModel)
 		{
@@ -45,9 +46,9 @@ namespace PriroBex.Core.Presentation
 
 		protected async Task TryCloseAsync()
 		{
-			await RoomBookingController.Instance.SaveFilterAsync(_viewModel);
 			try
 			{
+				await RoomBookingController.Instance.SaveFilterAsync(_viewModel);
 				await CloseAsync();
 			}
 			finally
@@ -71,6 +72,8 @@ namespace PriroBex.Core.Presentation
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
+			if (_wherePanelInitialized) return;
+			_wherePanelInitialized = true;
 			InitializeWherePanel();
 		}
 
