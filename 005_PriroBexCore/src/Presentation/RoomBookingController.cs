@@ -505,7 +505,7 @@ namespace PriroBex.Core.Presentation
                 var roomBookingConfig = GetConfig();
 
                 // This limit is compared both with a slot count and, below, with an hour distance.
-                var maxBookings = roomBookingConfig.MaxNumberOfBookingsPerDay;
+                var maxBookings = roomBookingConfig?.MaxNumberOfBookingsPerDay ?? 4d;
                 
                 // discard bookings on other days
                 _selectedAvailabilities
@@ -711,7 +711,7 @@ namespace PriroBex.Core.Presentation
 
         /// <summary>
         /// Stores the filter and raises the filter invalidation only when it differs from the
-        /// stored one; errors from reading or saving are swallowed.
+        /// stored one; errors from reading or saving are logged and reported.
         /// </summary>
         public async Task SaveFilterAsync(RoomBookingFilterViewModel viewModel)
         {
@@ -728,7 +728,11 @@ namespace PriroBex.Core.Presentation
                     await ServiceFactory.Instance.RoomBookingService.SaveFilterAsync(filter);
                 }
             }
-            catch(Exception){}
+            catch(Exception ex)
+            {
+                ServiceFactory.Instance.LogService.WLog("SaveFilterAsync failed with error: " + ex.Message, ex, LogTag.GENERAL);
+                ReportUtil.Report(ex, Severity.Warning);
+            }
             if(filterHasChanged)
             {
                 InvalidateBookingSearchFilter();
@@ -759,7 +763,7 @@ namespace PriroBex.Core.Presentation
                     Start = a.StartDateTime,
                     End = a.EndDateTime
                 };
-            }).ToList();
+            }).ToList() ?? new List<StudentRoomAvailabilityViewModel>();
 
             // link consecutive availabilities
             StudentRoomAvailabilityViewModel previous = null;
