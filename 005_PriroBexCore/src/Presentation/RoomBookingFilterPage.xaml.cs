@@ -93,14 +93,17 @@ namespace PriroBex.Core.Presentation
 
 		protected async Task TryCloseAsync ()
 		{
-			// Make sure search term set to viewmodel when search was done
-			if (_isSearchView && _viewModel.SearchTerm != _SearchBar.Text) {
-				_viewModel.SearchTerm = _SearchBar.Text;
-			}
-			await RoomBookingController.Instance.SaveFilterAsync (_viewModel);
-
 			try {
+				// Make sure search term set to viewmodel when search was done
+				if (_isSearchView && _viewModel.SearchTerm != _SearchBar.Text) {
+					_viewModel.SearchTerm = _SearchBar.Text;
+				}
+				await RoomBookingController.Instance.SaveFilterAsync (_viewModel);
+
 				await CloseAsync ();
+			} catch (Exception ex) {
+				ServiceFactory.Instance.LogService.WLog ("TryCloseAsync failed with error", ex, LogTag.GENERAL);
+				ReportUtil.Report (ex, Severity.Warning);
 			} finally {
 				_closing = false;
 			}
