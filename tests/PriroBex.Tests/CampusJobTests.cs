@@ -74,6 +74,10 @@ namespace PriroBex.Tests
                 Assert.Contains("marker Restaurant: Kårallen", map);
                 Assert.DoesNotContain("Bike pump", map);
 
+                // The map chosen again from the menu, while it shows, stays on screen.
+                host.Do("menu");
+                Assert.Contains("marker Library: Valla Library", host.Tap("Campus map"));
+
                 var info = host.Tap("Valla Library");
                 Assert.Contains("450 study seats", info);
                 Assert.Contains("Group rooms on floor 2.", info);

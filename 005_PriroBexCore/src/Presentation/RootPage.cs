@@ -210,7 +210,7 @@ namespace PriroBex.Core.Presentation
 				ScheduleController.Instance.TrySaveCriteria();
 			}
 
-			if (!delayed) {
+			if (!delayed || _ShowingPage == displayPage) {
 				navigateToAction();
 
 				IsPresented = false;
