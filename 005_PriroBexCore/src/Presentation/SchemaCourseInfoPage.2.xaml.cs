@@ -31,7 +31,10 @@ namespace PriroBex.Core.Presentation
 		{
 			base.OnAppearing();
 			_HasAppeared = true;
+			Controller.MyCriteriaViewModelsUpdated -= OnMyCriteriaUpdated;
+			Controller.MyCriteriaViewModelsUpdated += OnMyCriteriaUpdated;
 			SubscribeToChangeEvents();
+			_SelectableGroupRowViewListLayout.Children.Clear();
 			AddGroupViews();
 		}
 
@@ -95,15 +98,17 @@ namespace PriroBex.Core.Presentation
 				}
 				else if (_CourseEvent is SchemaCourseEventLeaf)
 				{
-					updatedCourseEvent = eventArgs.Data.StudentGroups.Where(x => x.ExtID.Equals(((SchemaCourseEventLeaf)_CourseEvent).ParentStudentGroup.ExtID)).FirstOrDefault().CourseEvents.Where(x => x.ExtID.Equals(_CourseEvent.ExtID)).FirstOrDefault();
+					updatedCourseEvent = eventArgs.Data.StudentGroups.Where(x => x.ExtID.Equals(((SchemaCourseEventLeaf)_CourseEvent).ParentStudentGroup.ExtID)).FirstOrDefault()?.CourseEvents.Where(x => x.ExtID.Equals(_CourseEvent.ExtID)).FirstOrDefault();
 				}
 
 				if (updatedCourseEvent != null)
 				{
+					UnsubscribeToChangeEvents();
 					_CourseEvent = updatedCourseEvent;
 					BindingContext = new SchemaCourseInfoViewModel(_CourseEvent, _FromSearch);
 					if (_HasAppeared)
 					{
+						SubscribeToChangeEvents();
 						_SelectableGroupRowViewListLayout.Children.Clear();
 						AddGroupViews();
 					}
@@ -115,7 +120,7 @@ namespace PriroBex.Core.Presentation
 
 		private void AddGroupViews()
 		{
-			if (_CourseEvent is SchemaCourseEventWithGroups)
+			if (_CourseEvent is SchemaCourseEventWithGroups && (_CourseEvent as SchemaCourseEventWithGroups).StudentGroups != null)
 			{
 				foreach (SchemaStudentGroup studentGroup in (_CourseEvent as SchemaCourseEventWithGroups).StudentGroups)
 				{

@@ -80,6 +80,13 @@ namespace PriroBex.Core.Presentation
 
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            Controller.MyCriteriaViewModelsUpdated -= OnMyCriteriaUpdated;
+            Controller.MyCriteriaViewModelsUpdated += OnMyCriteriaUpdated;
+        }
+
         protected override void OnDisappearing (){
             base.OnDisappearing ();
             Controller.MyCriteriaViewModelsUpdated -= OnMyCriteriaUpdated;
