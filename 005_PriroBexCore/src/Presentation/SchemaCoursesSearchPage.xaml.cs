@@ -36,6 +36,7 @@ namespace PriroBex.Core.Presentation
 
 		bool _LoadingMore;
 		bool _HasMore;
+		int _SearchGeneration;
 
 		long _LoadedPages;
 		const long PageSize = 20;
@@ -190,6 +191,8 @@ namespace PriroBex.Core.Presentation
 			{
 				_CourseEventCollection.Clear ();
 				_LoadedPages = 0;
+				_SearchGeneration++;
+				_LoadingMore = false;
 
 				var searchResult = await Controller.SearchCourseEvents(searchTerm, _LoadedPages, PageSize);
 				_LoadedPages = 1;
@@ -248,10 +251,13 @@ namespace PriroBex.Core.Presentation
 			_CourseEventCollection.Add (new SchemaCourseEventLoadingMore ());
 			_CourseEventCollection.RemoveAt (countBefore - 1);
 
+			var generation = _SearchGeneration;
 			try
 			{
 				var offset = _LoadedPages * PageSize;
 				var searchResult = await Controller.SearchCourseEvents (_CurrentSearchTerm, offset, PageSize);
+				if (generation != _SearchGeneration)
+					return;
 				_LoadedPages += 1;
 
 				AddEvents (searchResult.CourseEvents, searchResult.HasMore);
@@ -261,6 +267,9 @@ namespace PriroBex.Core.Presentation
 			catch (Exception ex)
 			{
 				HttpUtil.HandleExceptionAfterHttpRequest (ex);
+
+				if (generation != _SearchGeneration)
+					return;
 
 				countBefore = _CourseEventCollection.Count;
 				_CourseEventCollection.Insert (countBefore - 1, new SchemaCourseEventLoadMoreFailed ());
