@@ -20,6 +20,7 @@ namespace PriroBex.Core.Presentation
         bool _LoadingMore;
         bool _HasMore;
         long _LoadedPages;
+        int _SearchVersion;
         private const long PageSize = 20;
 
         public SchemaGroupsSearchPage()
@@ -187,6 +188,7 @@ namespace PriroBex.Core.Presentation
         async Task PerformSearchAsync(string searchTerm)
         {
             _CurrentSearchTerm = searchTerm;
+            _SearchVersion++;
             ChangeVisibleView(VisibleView.LoadingView);
 
             Exception fault = null;
@@ -262,10 +264,17 @@ namespace PriroBex.Core.Presentation
             // remove load more entry from collection
             _StudentGroupCollection.RemoveAt(previousCount - 1);
 
+            var version = _SearchVersion;
+
             try
             {
                 var offset = _LoadedPages * PageSize;
                 var collection = await Controller.SearchStudentGroups(_CurrentSearchTerm, offset, PageSize);
+                if (version != _SearchVersion)
+                {
+                    _LoadingMore = false;
+                    return;
+                }
                 _LoadedPages += 1;
                 AddStudentGroups(collection.StudentGroups, collection.HasMore);
                 _LoadingMore = false;
@@ -273,6 +282,12 @@ namespace PriroBex.Core.Presentation
             catch (Exception e)
             {
                 HttpUtil.HandleExceptionAfterHttpRequest(e);
+
+                if (version != _SearchVersion)
+                {
+                    _LoadingMore = false;
+                    return;
+                }
 
                 // show load more failed entry instead of spinner
                 previousCount = _StudentGroupCollection.Count;
