@@ -237,10 +237,10 @@ namespace PriroBex.Core.Presentation
         {
             var preferences = await ServiceFactory.Instance.StudentServicesService.GetStudyResultsPreferencesAsync();
             if (!_LatestPreferencesHashCode.HasValue ||
-                _LatestPreferencesHashCode.Value != preferences.GetHashCode())
+                _LatestPreferencesHashCode.Value != (preferences?.GetHashCode() ?? 0))
             {
                 await LoadAsync();
-                _LatestPreferencesHashCode = preferences.GetHashCode();
+                _LatestPreferencesHashCode = preferences?.GetHashCode() ?? 0;
             }
         }
 
