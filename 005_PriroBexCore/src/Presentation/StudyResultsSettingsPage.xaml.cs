@@ -53,7 +53,7 @@ namespace PriroBex.Core.Presentation
         {
             if("Selected".Equals(eventArgs.PropertyName))
             {
-                StudyResultsUserPreferences prefs = await ServiceFactory.Instance.StudentServicesService.GetStudyResultsPreferencesAsync();
+                StudyResultsUserPreferences prefs = await ServiceFactory.Instance.StudentServicesService.GetStudyResultsPreferencesAsync() ?? new StudyResultsUserPreferences();
                 prefs.NumberOfLatestExamResults = this._NumberOfLatestExamsSetting.Selected?.Number;
                 await ServiceFactory.Instance.StudentServicesService.SaveStudyResultsPreferencesAsync(prefs);
             }
