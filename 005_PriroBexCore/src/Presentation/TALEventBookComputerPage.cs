@@ -199,6 +199,10 @@ namespace PriroBex.Core.Presentation
                 {
                     await CloseAsync();
                 }
+                else
+                {
+                    _SendButton.IsEnabled = true;
+                }
             };
 
             var buttonLayout = new StackLayout
