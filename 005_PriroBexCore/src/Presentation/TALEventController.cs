@@ -155,6 +155,7 @@ namespace PriroBex.Core.Presentation
                 {
                     errorMessage = errorMessage ?? PriroBexResources.Message_TalRequestComputerErrorUnknownError;
                     confirmationTask = src.DisplayAlert(PriroBexResources.Label_ErrorDialogTitle, errorMessage, PriroBexResources.Button_Ok);
+                    reloadButtons?.Invoke();
                 }
 
                 if (shouldReloadView)
@@ -185,6 +186,7 @@ namespace PriroBex.Core.Presentation
                     alertMessage = PriroBexResources.Message_TalRequestComputerErrorUnknownError;
                 }
                 HttpUtil.HandleExceptionAfterHttpRequest(faulted, Severity.Warning);
+                reloadButtons?.Invoke();
                 await src.DisplayAlert(PriroBexResources.Label_ErrorDialogTitle, alertMessage, PriroBexResources.Button_Ok);
             }
         }
