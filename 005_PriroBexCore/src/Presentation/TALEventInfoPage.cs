@@ -29,6 +29,7 @@ namespace PriroBex.Core.Presentation
 
 		public TALEventInfoPage(TALEvent talEvent) : base(true)
 		{
+			_TalEvent = talEvent;
 			_TalEventMetadata = talEvent;
 		}
 
