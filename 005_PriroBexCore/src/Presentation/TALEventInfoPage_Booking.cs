@@ -486,7 +486,7 @@ namespace PriroBex.Core.Presentation
 							string selectedAction, cancelAction = PriroBexResources.Action_Cancel;
 							selectedAction = await DisplayActionSheet(PriroBexResources.Message_TalCalendarAddEventChooseCalendar, cancelAction, null, calendars.Select(c => c.CalendarName).ToArray());
 
-							if (selectedAction == cancelAction)
+							if (selectedAction == null || selectedAction == cancelAction)
 							{
 								return;
 							}
