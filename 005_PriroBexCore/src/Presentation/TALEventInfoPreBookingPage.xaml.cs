@@ -103,7 +103,7 @@ namespace PriroBex.Core.Presentation
 
 				await BookComputerAsync();
 
-				bookComputerButton.IsEnabled = true;
+				bookComputerButton.SetBinding(Button.IsEnabledProperty, "BookComputerButtonEnabled", BindingMode.OneWay);
 			};
 			_BookComputerButtonHolderLayout.Children.Add(bookComputerButton);
 			bookComputerButton.BindingContext = _ViewModel;
@@ -122,7 +122,7 @@ namespace PriroBex.Core.Presentation
 					await UnbookComputerAsync();
 				}
 				
-				unbookComputerButton.IsEnabled = true;
+				unbookComputerButton.SetBinding(Button.IsEnabledProperty, "UnbookComputerButtonEnabled", BindingMode.OneWay);
 			};
 			_UnbookComputerButtonHolderLayout.Children.Add(unbookComputerButton);
 			unbookComputerButton.BindingContext = _ViewModel;
