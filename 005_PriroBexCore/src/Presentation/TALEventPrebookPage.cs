@@ -244,7 +244,9 @@ namespace PriroBex.Core.Presentation
 
 		StackLayout TextAreaLayout()
 		{
+			var typedText = _Editor?.Text;
 			_Editor = new Editor(){
+					Text = typedText,
 					HeightRequest = 240,
 					Keyboard = _Keyboard ?? Keyboard.Default,
 					MaxLength = _MaxLength,
