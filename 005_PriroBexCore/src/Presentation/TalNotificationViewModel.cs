@@ -61,7 +61,7 @@ namespace PriroBex.Core.Presentation
         {
             get
             {
-                var days = ClosestEndRegDayCount+1;
+                var days = (long)ClosestEndRegDayCount+1;
 
                 if (days <= 2)
                 {
@@ -78,7 +78,7 @@ namespace PriroBex.Core.Presentation
         {
             get
             {
-                var days = ClosestEndRegDayCount+1;
+                var days = (long)ClosestEndRegDayCount+1;
 
                 if (days <= 2)
                 {
