@@ -2,7 +2,7 @@
  * Lays out a large bold icon text in a 48-unit-high box above a single-line label and handles raw
  * touches so the control acts as a button. A touch that begins on an enabled button dims it to 0.3
  * opacity. Ending the touch restores full opacity and raises Clicked only if the button is still
- * enabled, while a cancelled touch just restores it. Changes to IsEnabled dim or restore the
+ * enabled, while a cancelled touch just restores it if enabled. Changes to IsEnabled dim or restore the
  * button the same way through the control's own PropertyChanged event.
  */
 using System;
@@ -97,7 +97,10 @@ namespace PriroBex.Core.Presentation
         public override bool TouchesCancelled(IEnumerable<Point> points)
         {
             base.TouchesCancelled(points);
-            FadeIn();
+            if (IsEnabled)
+            {
+                FadeIn();
+            }
             return true;
         }
         public override bool TouchesEnded(IEnumerable<Point> points)
