@@ -67,7 +67,9 @@ namespace PriroBex.Maps.ViewModel
 			int zoomLevel = !string.IsNullOrWhiteSpace(zoomLevelStr) ? int.Parse(zoomLevelStr) : 11;
 			string pointTypeStr = GetProperty<string>(feature, GEOJ_FEATURE_POINT_TYPE);
 			List<string> layers = GetPropertyList<string>(feature, GEOJ_FEATURE_LAYERS);
-			var type = (pointTypeStr == null) ? default(LMPointIcon) : (LMPointIcon)Enum.Parse(typeof(LMPointIcon), pointTypeStr);
+			LMPointIcon type;
+			if (pointTypeStr == null || !Enum.TryParse(pointTypeStr, out type))
+				type = default(LMPointIcon);
 			LMPointViewModel res = new LMPointViewModel()
 			{
 				Id = id, 
