@@ -66,6 +66,17 @@ namespace PriroBex.Tests
                 renew.Headers.Host = "mobileauth.example";
                 renew.Headers.Add("Authorization", "Bearer " + userToken);
                 Assert.Equal(HttpStatusCode.Unauthorized, new HttpClient().Send(renew).StatusCode);
+
+                // A phone that still holds the refused token starts logged out.
+                var folder = host.DataFolder + "-refused";
+                Directory.CreateDirectory(Path.Combine(folder, "shared_prefs"));
+                File.WriteAllText(Path.Combine(folder, "shared_prefs", "SPrirobex.json"),
+                    new JObject { ["se.evdevan.prirobex.student.UserToken"] = userToken }.ToString());
+                using (var again = new HostSession(_Backend, folder))
+                {
+                    Assert.Contains("You have been logged out.", again.Screen);
+                    Assert.DoesNotContain("Log out", again.Screen);
+                }
             }
         }
     }

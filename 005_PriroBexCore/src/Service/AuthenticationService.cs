@@ -145,6 +145,7 @@ namespace PriroBex.Core.Service
         {
             var successOnLogoutFromBackend = false;
             if (this._LoginState == LoginState.LoggedIn || 
+                this._LoginState == LoginState.Unknown ||
                 this._LoginState == LoginState.RenewLogonToken ||
                 this._LoginState == LoginState.Failed) {
 				successOnLogoutFromBackend = await LogoutInternalAsync (); 

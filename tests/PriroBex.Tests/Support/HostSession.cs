@@ -22,8 +22,9 @@ namespace PriroBex.Tests
 
         public string Screen { get; private set; }
 
-        public HostSession(Backend backend)
+        public HostSession(Backend backend, string dataFolder = null)
         {
+            DataFolder = dataFolder ?? DataFolder;
             var start = new ProcessStartInfo("dotnet", Path.Combine(Backend.Root, "stubs/AndroidHost/bin/Debug/net10.0/PriroBex.AndroidHost.dll"))
             { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Backend.Root };
             start.Environment["PRIROBEX_SERVER"] = backend.Address;
