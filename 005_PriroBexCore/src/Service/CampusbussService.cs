@@ -97,7 +97,7 @@ namespace PriroBex.Core.Service
             if (selectedBusStop != null) {
 
                 int busStopId = selectedBusStop.BusStopId;
-                busStop = config.BusStopWithId (busStopId);
+                busStop = config?.BusStopWithId (busStopId);
 
                 if (_LatestCampusbussFetch.HasValue && busStopId == _LatestBusStopId) {
                     if ((now - _LatestCampusbussFetch.Value).TotalSeconds <= CampusbussService.CampusbussCacheDelaySeconds) {
@@ -228,7 +228,7 @@ namespace PriroBex.Core.Service
 
                 var selectedBusStopId = ServiceFactory.Instance.UserPreferencesService.CampusbussLastSelectedBusStopId ();
                 if (selectedBusStopId != null) {
-                    return _CampusbussConfig.BusStopWithId (selectedBusStopId.Value);
+                    return _CampusbussConfig?.BusStopWithId (selectedBusStopId.Value);
                 }
 
                 return null;
