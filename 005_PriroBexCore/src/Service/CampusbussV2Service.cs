@@ -55,7 +55,7 @@ namespace PriroBex.Core.Service
                     {
                         try
                         {
-                            return await DownloadAndSaveTimetableAsync();
+                            return await DownloadAndSaveTimetableAsync() ?? timetableFromCache;
                         }
                         catch (Exception)
                         {
