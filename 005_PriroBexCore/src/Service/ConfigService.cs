@@ -368,10 +368,14 @@ namespace PriroBex.Core.Service
                 // Async fire-and-forget task
                 PerformDownloadAndSaveGeoDataAsync().ContinueWith((previousTask) =>
                 {
-                    if (previousTask.IsCompleted && !previousTask.IsFaulted && previousTask.Result != null && GeoDataUpdated != null)
+                    if (previousTask.Status == TaskStatus.RanToCompletion)
                     {
-                        ServiceFactory.Instance.LogService.DLog("GetGeoData: Notifying GUI", LogTag.GENERAL);
-                        GeoDataUpdated(this, new EventData<GeoData>(previousTask.Result));
+                        var handler = GeoDataUpdated;
+                        if (previousTask.Result != null && handler != null)
+                        {
+                            ServiceFactory.Instance.LogService.DLog("GetGeoData: Notifying GUI", LogTag.GENERAL);
+                            handler(this, new EventData<GeoData>(previousTask.Result));
+                        }
                     }
                     else if (previousTask.IsCanceled)
                     {
