@@ -25,6 +25,8 @@ namespace PriroBex.Core.Service
                     NewStudentEndDate = newStudentConfig.NewStudentEndDate
                 };
             }
+            if (config == null)
+                return;
             IsNewStudentPeriod = config.IsNewStudentPeriod();
             IsKalasPeriod = config.IsKalasPeriod();
 
