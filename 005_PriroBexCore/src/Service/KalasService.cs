@@ -34,16 +34,22 @@ namespace PriroBex.Core.Service
                 _TaskSemaphore.Release();
             }
 
-            var path = await task;
-
-            await _TaskSemaphore.WaitAsync();
+            String path;
             try
             {
-                _KalasPdfProgramDownloadTask = null;
+                path = await task;
             }
             finally
             {
-                _TaskSemaphore.Release();
+                await _TaskSemaphore.WaitAsync();
+                try
+                {
+                    _KalasPdfProgramDownloadTask = null;
+                }
+                finally
+                {
+                    _TaskSemaphore.Release();
+                }
             }
 
             return path;
