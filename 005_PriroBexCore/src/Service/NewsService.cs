@@ -19,6 +19,7 @@ namespace PriroBex.Core.Service
         public void CleanOnLogout()
         {
             _News = null;
+            _LatestNewsFetch = null;
         }
 
         private List<NewsDTO> FilterNews(List<NewsDTO> newsList, NewsUserData newsUserData)
@@ -96,7 +97,7 @@ namespace PriroBex.Core.Service
         {
             var response = await GatewayFactory.Instance.NewsGateway.GetNewsAsync();
             if (response == null)
-                return null;
+                return new List<NewsDTO>();
             
             var customResult = response.metadata?.customResult;
             if (customResult?.ResultCode == GetNewsResultCode.ReachabilityError)
@@ -109,7 +110,7 @@ namespace PriroBex.Core.Service
             }
             else
             {
-                return response.results?.ToList();
+                return response.results?.ToList() ?? new List<NewsDTO>();
             }
         }
 

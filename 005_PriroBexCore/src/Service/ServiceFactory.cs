@@ -62,6 +62,7 @@ namespace PriroBex.Core.Service
             await this.ScheduleService.CleanOnLogoutAsync();
             this.CampusbussService.CleanOnLogout();
             this.CampusbussV2Service.CleanOnLogout();
+            this.NewsService.CleanOnLogout();
 
             this._FeatureService = null;
             InitFeatureService();
