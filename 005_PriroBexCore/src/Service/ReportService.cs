@@ -203,9 +203,17 @@ namespace PriroBex.Core.Service
                 ServiceFactory.Instance.LogService.DLog(SendingReports.Count.ToString() + " reports sent", LogTag.GENERAL);
 
                 // Remove sent and save
-                QueuedReports.RemoveRange(0, SendingReports.Count);
-                SendingReports.Clear();
-                await DAOFactory.Instance.ReportDao.SaveReportsAsync(QueuedReports);
+                await QueueLock.WaitAsync();
+                try
+                {
+                    QueuedReports.RemoveRange(0, SendingReports.Count);
+                    SendingReports.Clear();
+                    await DAOFactory.Instance.ReportDao.SaveReportsAsync(QueuedReports);
+                }
+                finally
+                {
+                    QueueLock.Release();
+                }
             }
             finally
             {
