@@ -265,7 +265,7 @@ namespace PriroBex.Core.Service
 
 			// the schedule URL comes with the same response
 			if (!string.IsNullOrEmpty (myCriteriaDto.ScheduleUrlKey)) {
-				await SaveScheduleUrlAsync (myCriteriaDto.ScheduleUrlKey);
+				await SaveScheduleUrlAsync (String.Format (scheduleUrlFormat, proxyBaseUrl, myCriteriaDto.ScheduleUrlKey));
 			}
 
 			return myCriteria;
@@ -405,6 +405,7 @@ namespace PriroBex.Core.Service
 		#region Schedule URL & Download, data access
 
 		const string scheduleUrlFormat = "{0}scheduleproxy/v1/ical/{1}";
+		const string proxyBaseUrl = "https://schedule-proxy.example/api/";
 
 		private async Task<string> GetScheduleUrlAsync ()
 		{
@@ -414,7 +415,6 @@ namespace PriroBex.Core.Service
 
 				SBGetScheduleUrlResponse scheduleUrlResponse = await GatewayFactory.Instance.ScheduleGateway.GetScheduleUrlAsync (true);
 				if (scheduleUrlResponse != null) {
-					var proxyBaseUrl = "https://schedule-proxy.example/api/";
 					return String.Format (scheduleUrlFormat, proxyBaseUrl, scheduleUrlResponse.ScheduleUrl);
 
 				}
