@@ -18,7 +18,8 @@ namespace PriroBex.Core.Util
                 return false;
             }
             
-            return list1.All(list2.Contains) && list1.Count == list2.Count;
+            return list1.Count == list2.Count
+                && list1.OrderBy(s => s, StringComparer.Ordinal).SequenceEqual(list2.OrderBy(s => s, StringComparer.Ordinal));
         }
     }
 }
