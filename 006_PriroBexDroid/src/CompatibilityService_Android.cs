@@ -137,10 +137,12 @@ namespace PriroBex.Droid
             var storagePath = Environment.GetExternalStoragePublicDirectory(targetFolder);
             var file = new File(storagePath, filename);
 
+            FileInputStream input = null;
+            FileOutputStream output = null;
             try {
                 storagePath.Mkdirs();
-                var input = new FileInputStream(sourceFilePath); 
-                var output = new FileOutputStream(file);
+                input = new FileInputStream(sourceFilePath); 
+                output = new FileOutputStream(file);
 
                 byte[] buffer = new byte[input.Available()];
                 input.Read(buffer);
@@ -149,6 +151,9 @@ namespace PriroBex.Droid
                 output.Close();
 			} catch (IOException e) {
 				throw new OpenPdfFileException(OpenPdfFileExceptionReason.FailedToWriteExternalStorage, e.Message);
+			} finally {
+				try { input?.Close(); } catch (IOException) { }
+				try { output?.Close(); } catch (IOException) { }
 			}
 			return file;
 		}
