@@ -145,7 +145,7 @@ namespace PriroBex.Droid
             {
                 case RequestLocationId:
                     {
-                        if (grantResults.Length > 0 && grantResults[0] == Permission.Granted)
+                        if (grantResults.Length > 0 && grantResults.All(r => r == Permission.Granted))
                         {
                             _CheckLocationPermissionCompletion?.Invoke(true);
                             _CheckLocationPermissionCompletion = null;
@@ -195,6 +195,7 @@ namespace PriroBex.Droid
             new AlertDialog.Builder(this)
                 .SetMessage(error)
                 .SetPositiveButton("Ok", (s, e) => okAction?.Invoke())
+                .SetCancelable(okAction == null)
                 .Show();
         }
 
@@ -250,7 +251,7 @@ namespace PriroBex.Droid
                 return;
             }
 
-            if (!Settings.System.CanWrite(this))
+            if (ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.WriteExternalStorage) != Permission.Granted)
             {
                 ActivityCompat.RequestPermissions(this, PermissionsExternalStorage, RequestExtStorageId);
                 _CheckStoragePermissionCompletion = completion;
