@@ -9,13 +9,15 @@ namespace PriroBex.Droid.Util
         public static long TimeInMillis(this DateTime dateTime)
         {
             Calendar calendar = Calendar.Instance;
+            calendar.Clear();
             calendar.Set(
                 dateTime.Year,
                 dateTime.Month - 1,
                 dateTime.Day,
                 dateTime.Hour,
-                dateTime.Minute);
-            return calendar.TimeInMillis;
+                dateTime.Minute,
+                dateTime.Second);
+            return calendar.TimeInMillis + dateTime.Millisecond;
         }
     }
 }
