@@ -1,148 +1,199 @@
-using System;
-
-using Xamarin.Forms;
-
 using PriroBex.Core.Model;
 using PriroBex.Core.Util;
-using PriroBex.Core.Http;
-using PriroBex.Core.Service;
+using System;
+using System.ComponentModel;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace PriroBex.Core.Presentation
 {
-	internal class SchemaCourseInfoViewModel
-	{	
+	public partial class SchemaCourseInfoPage : SafeContentPage
+	{
+		private ScheduleController Controller = ScheduleController.Instance;
 		SchemaCourseEvent _CourseEvent;
 		bool _FromSearch;
+		bool _HasAppeared = false;
+		Switch _OnOffSwitch;
 
-		internal SchemaCourseInfoViewModel(SchemaCourseEvent courseEvent, bool fromSearch)
+		public SchemaCourseInfoPage(SchemaCourseEvent courseEvent, bool fromSearch = false)
 		{
 			_CourseEvent = courseEvent;
+			InitializeComponent();
 			_FromSearch = fromSearch;
+			BindingContext = new SchemaCourseInfoViewModel(courseEvent, fromSearch);
+			Disappearing += (sender, e) => Controller.TrySaveCriteria();
+			AddBottomButtons();
+			Controller.MyCriteriaViewModelsUpdated += OnMyCriteriaUpdated;
 		}
 
-		public string CourseLabel
+		protected override void OnAppearing()
 		{
-			get { return _CourseEvent.LocalizedCourseLabel; }
-		}
-		public string Comment
-		{
-			get { return _CourseEvent.LocalizedComment; }
-		}
-
-		public bool HasGroups
-		{
-			get { return _CourseEvent.HasGroups; }
+			base.OnAppearing();
+			_HasAppeared = true;
+			Controller.MyCriteriaViewModelsUpdated -= OnMyCriteriaUpdated;
+			Controller.MyCriteriaViewModelsUpdated += OnMyCriteriaUpdated;
+			SubscribeToChangeEvents();
+			_SelectableGroupRowViewListLayout.Children.Clear();
+			AddGroupViews();
 		}
 
-		public bool HasNoGroups
+		private void SubscribeToChangeEvents()
 		{
-			get { return !_CourseEvent.HasGroups; }
-		}
-
-		public bool HasNoBookings
-		{
-			get { return !_CourseEvent.HasBookings; }
-		}
-
-		public bool IsFromSearch
-		{
-			get { return _FromSearch; }
-		}
-
-		public bool IsNotFromSearch
-		{
-			get { return !_FromSearch; }
-		}
-
-		public string Period
-		{
-			get { return LocUtil.Format (SchemaResources.Label_CourseInformation_PeriodFormat, _CourseEvent.Period); }
-		}
-
-		public string Campus
-		{
-			get { return LocUtil.Format (SchemaResources.Label_CourseInformation_CampusFormat, _CourseEvent.Campus); }
-		}
-
-		public bool ShowCourseTime
-		{
-			get { return !String.IsNullOrEmpty (_CourseEvent.CourseTime) && !"ING".Equals (_CourseEvent.CourseTime); }
-		}
-
-		public string CourseTime
-		{
-			get { return ShowCourseTime ? LocUtil.Format (SchemaResources.Label_CourseInformation_CourseTimeFormat, LocalizedCourseTime (_CourseEvent.CourseTime)) : ""; }
-		}
-
-		static string LocalizedCourseTime (string courseTime)
-		{
-			switch (courseTime) {
-			case "DAG":
-				return SchemaResources.Label_CourseInformation_CourseTime_DAG;
-			case "KVÄ":
-				return SchemaResources.Label_CourseInformation_CourseTime_KVA;
-			case "BLA":
-				return SchemaResources.Label_CourseInformation_CourseTime_BLA;
-			case "EFT":
-				return SchemaResources.Label_CourseInformation_CourseTime_EFT;
-			case "VSL":
-				return SchemaResources.Label_CourseInformation_CourseTime_VSL;
-			default:
-				return courseTime;
+			_CourseEvent.PropertyChanged += OnSchemaObjectPropertyChanged;
+			if (_CourseEvent is SchemaCourseEventWithGroups)
+			{
+				var studentGroups = (_CourseEvent as SchemaCourseEventWithGroups).StudentGroups;
+				if (studentGroups != null)
+				{
+					foreach (var studentGroup in studentGroups)
+					{
+						studentGroup.PropertyChanged += OnSchemaObjectPropertyChanged;
+					}
+				}
 			}
 		}
 
-		public bool ShowStudyPace
+		private void UnsubscribeToChangeEvents()
 		{
-			get { return !String.IsNullOrEmpty (_CourseEvent.Pace); }
-		}
-
-		public string StudyPace
-		{
-			get { return ShowStudyPace ? LocUtil.Format (SchemaResources.Label_CourseInformation_StudyPaceFormat, _CourseEvent.PaceLabel) : ""; }
-		}
-
-		public bool ShowTeachingForm
-		{
-			get { return !String.IsNullOrEmpty (_CourseEvent.Form) && !"NML".Equals (_CourseEvent.Form); }
-		}
-
-		public string TeachingForm
-		{
-			get { return ShowTeachingForm ? LocUtil.Format (SchemaResources.Label_CourseInformation_TeachingFormFormat, LocalizedTeachingForm (_CourseEvent.Form)) : ""; }
-		}
-
-		static string LocalizedTeachingForm (string teachingForm){
-			switch (teachingForm) {
-			case "NML":
-				return SchemaResources.Label_CourseInformation_TeachingForm_NML;
-			case "DST":
-				return SchemaResources.Label_CourseInformation_TeachingForm_DST;
-			case "ITD":
-				return SchemaResources.Label_CourseInformation_TeachingForm_ITD;
-			default:
-				return teachingForm;
+			_CourseEvent.PropertyChanged -= OnSchemaObjectPropertyChanged;
+			if (_CourseEvent is SchemaCourseEventWithGroups)
+			{
+				var studentGroups = (_CourseEvent as SchemaCourseEventWithGroups).StudentGroups;
+				if (studentGroups != null)
+				{
+					foreach (var studentGroup in studentGroups)
+					{
+						studentGroup.PropertyChanged -= OnSchemaObjectPropertyChanged;
+					}
+				}
 			}
 		}
 
-		public bool ShowSemesterOrder
+		private void OnSchemaObjectPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			get { return !String.IsNullOrEmpty (_CourseEvent.SemesterOrder); }
+			if ("Selected".Equals(e.PropertyName) && Navigation.NavigationStack.Count >= 2)
+			{
+				var coursesSearchPage = Navigation.NavigationStack.ElementAt(Navigation.NavigationStack.Count - 2);
+				if (coursesSearchPage is SchemaCoursesSearchPage)
+					Navigation.RemovePage(coursesSearchPage);
+			}
 		}
 
-		public string SemesterOrder
+		protected override void OnDisappearing()
 		{
-			get { return ShowSemesterOrder ? LocUtil.Format (SchemaResources.Label_CourseInformation_SemesterOrderFormat, _CourseEvent.SemesterOrder) : ""; }
+			base.OnDisappearing();
+			Controller.MyCriteriaViewModelsUpdated -= OnMyCriteriaUpdated;
+			UnsubscribeToChangeEvents();
 		}
 
-		public bool ShowTurnInfo
+		private void OnMyCriteriaUpdated(object sender, EventData<SchemaMyCriteria> eventArgs)
 		{
-			get { return _CourseEvent.ShowTurnInfo; }
+			if (!_FromSearch)
+			{
+				SchemaCourseEvent updatedCourseEvent = null;
+				if (_CourseEvent is SchemaCourseEventWithGroups)
+				{
+					updatedCourseEvent = eventArgs.Data.CourseEvents.Where(x => x.ExtID.Equals(_CourseEvent.ExtID)).FirstOrDefault();
+				}
+				else if (_CourseEvent is SchemaCourseEventLeaf)
+				{
+					updatedCourseEvent = eventArgs.Data.StudentGroups.Where(x => x.ExtID.Equals(((SchemaCourseEventLeaf)_CourseEvent).ParentStudentGroup.ExtID)).FirstOrDefault()?.CourseEvents.Where(x => x.ExtID.Equals(_CourseEvent.ExtID)).FirstOrDefault();
+				}
+
+				if (updatedCourseEvent != null)
+				{
+					UnsubscribeToChangeEvents();
+					_CourseEvent = updatedCourseEvent;
+					BindingContext = new SchemaCourseInfoViewModel(_CourseEvent, _FromSearch);
+					if (_HasAppeared)
+					{
+						SubscribeToChangeEvents();
+						_SelectableGroupRowViewListLayout.Children.Clear();
+						AddGroupViews();
+					}
+					if (_OnOffSwitch != null)
+						_OnOffSwitch.BindingContext = _CourseEvent;
+				}
+			}
 		}
 
-		public string Turn
+		private void AddGroupViews()
 		{
-			get { return _CourseEvent.TurnLabel; }
+			if (_CourseEvent is SchemaCourseEventWithGroups && (_CourseEvent as SchemaCourseEventWithGroups).StudentGroups != null)
+			{
+				foreach (SchemaStudentGroup studentGroup in (_CourseEvent as SchemaCourseEventWithGroups).StudentGroups)
+				{
+					SelectableGroupRowView selectableGroupRowView = new SelectableGroupRowView()
+					{
+						BindingContext = studentGroup
+					};
+					_SelectableGroupRowViewListLayout.Children.Add(selectableGroupRowView);
+				}
+			}
+		}
+
+		private void AddOnOffSwitch()
+		{
+			string courseName = SchemaResources.Label_ChooseCourse;
+			var courseLabel = new Label()
+			{
+				VerticalOptions = LayoutOptions.CenterAndExpand,
+				FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
+				Text = courseName
+			};
+			_OnOffSwitch = new Switch()
+			{
+				HorizontalOptions = LayoutOptions.CenterAndExpand,
+				VerticalOptions = LayoutOptions.CenterAndExpand
+			};
+			_OnOffSwitch.BindingContext = _CourseEvent;
+			_OnOffSwitch.SetBinding(Switch.IsToggledProperty, "Selected", BindingMode.Default);
+
+			_ButtonLayout.Children.Add(courseLabel);
+			_ButtonLayout.Children.Add(_OnOffSwitch);
+		}
+
+		private void AddBottomButtons ()
+		{
+			_ButtonLayout.Children.Clear();
+			if (!_FromSearch)
+			{
+				AddOnOffSwitch();
+				return;
+			}
+			var cancelButton = UiUtil.CreateLargeButton(PriroBexResources.Action_Cancel);
+			cancelButton.Clicked += async (sender, e) =>
+			{
+				if (_CourseEvent.Selected)
+				{
+					_CourseEvent.Selected = false;
+				}
+				await Navigation.PopAsync();
+			};
+
+			var addButton = UiUtil.CreateLargeButton(PriroBexResources.Action_Add);
+			addButton.Clicked += async (sender, e) => 
+			{
+				if (!_CourseEvent.Selected)
+				{
+					_CourseEvent.Selected = true;
+				}
+				RemoveSearchPageFromNavigationStack();
+				await Navigation.PopAsync();
+			};
+			_ButtonLayout.Children.Add(cancelButton);
+			_ButtonLayout.Children.Add(addButton);
+		}
+
+		private void RemoveSearchPageFromNavigationStack()
+		{
+			if (Navigation.NavigationStack.Count >= 2)
+			{
+				var coursesSearchPage = Navigation.NavigationStack.ElementAt(Navigation.NavigationStack.Count - 2);
+				if (coursesSearchPage is SchemaCoursesSearchPage)
+					Navigation.RemovePage(coursesSearchPage);
+			}
 		}
 	}
 }
