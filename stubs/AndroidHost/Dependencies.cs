@@ -1,4 +1,4 @@
-// Stand-ins for 006_PriroBexDroid's platform services (ClipboardService_Android, CompatibilityService_Android,
+// Stand-ins for PriroBex.Droid's platform services (ClipboardService_Android, CompatibilityService_Android,
 // EmailService_Android, PermissionService_Android, SecureStorage_Android), written for the console host, and for
 // the PriroBex.Core.Dependencies interfaces that no platform implements: file system, log and localization.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for 006's LiveBusMapRenderer and CustomMapRenderer with their layers: a map gets OnMapReady when first shown
+// Stand-in for PriroBex.Droid's LiveBusMapRenderer and CustomMapRenderer with their layers: a map gets OnMapReady when first shown
 // and OnMapDispose once its page has left the app; each Redraw takes the layer's points as markers (bus stops once,
 // buses each time; on the campus map only those of a chosen layer within the zoom), listed with their info-window
 // text; tapping a marker taps its info window.

@@ -1,4 +1,4 @@
-// Stand-in for 006_PriroBexDroid's MainActivity.OnCreate and the Android side of Xamarin.Forms: the UI thread and its
+// Stand-in for PriroBex.Droid's MainActivity.OnCreate and the Android side of Xamarin.Forms: the UI thread and its
 // work queue, Forms' platform services, device info, system resources, Application.Properties storage, the init of
 // the dependencies and of UserDialogs, then `new App()` and its lifecycle. Commands.cs drives it from stdin.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for 006_PriroBexDroid's MainActivity: the start of the program (Host.Run does OnCreate's part).
+// Stand-in for PriroBex.Droid's MainActivity: the start of the program (Host.Run does OnCreate's part).
 using System;
 
 namespace PriroBex.Droid

@@ -1,4 +1,4 @@
-// Stand-in for the WebView part of Xamarin.Forms' Android renderer (006's EvdevanWebViewRenderer): loads a WebView's
+// Stand-in for the WebView part of Xamarin.Forms' Android renderer (PriroBex.Droid's EvdevanWebViewRenderer): loads a WebView's
 // address with HTTP GETs, following redirects itself so that Navigating is raised before each navigation (the page
 // may cancel it) and Navigated at the end, and keeps the page text for the screen.
 using System;
