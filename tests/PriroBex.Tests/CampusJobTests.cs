@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PriroBex.Tests
 {
-    /// <summary>J14-J22: campus bus, course evaluations, maps, kalas, new students, settings, info and the request log.</summary>
+    /// <summary>Campus bus, course evaluations, maps, kalas, new students, settings, info and the request log.</summary>
     public class CampusJobTests : IClassFixture<Backend>
     {
         readonly Backend _Backend;

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace PriroBex.Tests
 {
-    /// <summary>J4-J9: the exam jobs as a user does them, against the backend stand-in's exams.</summary>
+    /// <summary>The exam jobs as a user does them, against the backend stand-in's exams.</summary>
     public class ExamJobTests : IClassFixture<Backend>
     {
         readonly Backend _Backend;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace PriroBex.Tests
 {
-    /// <summary>J1-J3: the program started as a user starts it, against the backend stand-in.</summary>
+    /// <summary>The program started as a user starts it, against the backend stand-in.</summary>
     public class StartAndSignInTests : IClassFixture<Backend>
     {
         readonly Backend _Backend;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace PriroBex.Tests
 {
-    /// <summary>J10-J13: schedule, study results and study-room booking, driven as a user drives the app.</summary>
+    /// <summary>Schedule, study results and study-room booking, driven as a user drives the app.</summary>
     public class StudyPlanningJobTests : IClassFixture<Backend>
     {
         readonly Backend _Backend;
