@@ -24,13 +24,13 @@ namespace PriroBex.Core.Presentation
         {
             string appName = "PriroBex";
             string appVersion = ServiceFactory.Instance.CompatibilityService.GetAppVersion();
-            string aboutPath = await PriroBexCoreResourceLoader.GetLocalizedAboutPrirobex(appName, appVersion);
+            string aboutHtml = await PriroBexCoreResourceLoader.GetLocalizedAboutPrirobex(appName, appVersion);
 
             EvdevanWebView webView = new EvdevanWebView
             {
                 Source = new HtmlWebViewSource
                 {
-                    Html = aboutPath,
+                    Html = aboutHtml,
                 }
             };
 

@@ -17,8 +17,8 @@ namespace PriroBex.Core.Presentation
 		{
 			InitializeComponent ();
             BindingContext = viewModel;
-		    var _tapGestureRecognizer = new TapGestureRecognizer();
-            _tapGestureRecognizer.Tapped += async (s, e) =>
+		    var tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += async (s, e) =>
 		    {
 		        // Taps arriving before both fades finish are ignored, so the selection and
 		        // animation run once per sequence.
@@ -29,7 +29,7 @@ namespace PriroBex.Core.Presentation
 		        await Content.FadeTo(1.0, 220);
 		        _handlingTap = false;
             };
-            Content.GestureRecognizers.Add(_tapGestureRecognizer);
+            Content.GestureRecognizers.Add(tapGestureRecognizer);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace PriroBex.Core.Presentation
         private ToolbarItem _SettingsToolbarItem;
         private ToolbarItem _InfoToolbarItem;
         private CampusbussConfig _CampusbussConfig;
-        private CampusbussStop _HasResults;
+        private CampusbussStop _ResultsBusStop;
         private DateTime _LatestResultDT;
         private bool _IsLoading;
         private bool _Queued;
@@ -48,7 +48,7 @@ namespace PriroBex.Core.Presentation
             var precise = ServiceFactory.Instance.PermissionService.IsPreciseLocationEnabled();
             _NoResultViewLocationTipsLabel.IsVisible = !(crude || precise);
 
-            if (_HasResults == null || (DateTime.Now - _LatestResultDT).TotalSeconds > 30)
+            if (_ResultsBusStop == null || (DateTime.Now - _LatestResultDT).TotalSeconds > 30)
             {
                 LoadAsync(false).Forget();
             }
@@ -104,7 +104,7 @@ namespace PriroBex.Core.Presentation
         {
             if (eventArgs.Data != null)
             {
-                _HasResults = null;
+                _ResultsBusStop = null;
                 ServiceFactory.Instance.CampusbussService.LastSelectedBusStop = eventArgs.Data;
                 LoadAsync(true).Forget();
             }
@@ -131,7 +131,7 @@ namespace PriroBex.Core.Presentation
 
                 if(!IsRefreshing) // The loading-icon is displayed while refreshing, no need to show another indicator.
                 {
-                    if (_HasResults == null)
+                    if (_ResultsBusStop == null)
                     {
                         ChangeVisibleView(VisibleView.LoadingView);
                     }
@@ -184,13 +184,13 @@ namespace PriroBex.Core.Presentation
                         _ResultViewLayout.Children.Remove(_ListView);
                         _ResultViewLayout.Children.Insert(0, _ListView);
                         ChangeVisibleView(VisibleView.ResultView);
-                        _HasResults = busStop;
+                        _ResultsBusStop = busStop;
                         _LatestResultDT = DateTime.Now;
                     }
                     else
                     {
                         ChangeVisibleView(VisibleView.NoResultView);
-                        _HasResults = null;
+                        _ResultsBusStop = null;
                     }
                 }
                 catch (HttpClientException httpex)
@@ -206,7 +206,7 @@ namespace PriroBex.Core.Presentation
 
                 if (fault != null)
                 {
-                    _HasResults = null;
+                    _ResultsBusStop = null;
                     var requireLogIn = false;
                     var errorMessage = CampusbussResources.Message_GenericError;
                     if (fault is HttpClientException)

@@ -17,8 +17,8 @@ namespace PriroBex.Core.Presentation
       InitializeComponent();
 
       var config = Service.ServiceFactory.Instance.ConfigService.GetCampusbussV2Config();
-      var textBuilder = LocUtil.LocaleString(config?.NewCampusbussInfoSv, config?.NewCampusbussInfoEn) ?? "";
-      var lines = textBuilder.Split(new[] { "|" }, StringSplitOptions.None);
+      var text = LocUtil.LocaleString(config?.NewCampusbussInfoSv, config?.NewCampusbussInfoEn) ?? "";
+      var lines = text.Split(new[] { "|" }, StringSplitOptions.None);
 
       foreach (var line in lines) {
         _InfoLinesLayout.Children.Add(new Label {

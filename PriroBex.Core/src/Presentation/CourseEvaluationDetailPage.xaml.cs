@@ -39,9 +39,9 @@ namespace PriroBex.Core.Presentation
 
             if (!string.IsNullOrEmpty(ViewModel.SurveyLink))
             {
-                var goToEvaliuateButton = UiUtil.CreateMediumButton(CourseEvaluationResources.Action_GoToCourseEvaluation);
-                goToEvaliuateButton.Clicked += SurveyButton_Clicked;
-                _ButtonLayout.Children.Add(goToEvaliuateButton);
+                var goToEvaluateButton = UiUtil.CreateMediumButton(CourseEvaluationResources.Action_GoToCourseEvaluation);
+                goToEvaluateButton.Clicked += SurveyButton_Clicked;
+                _ButtonLayout.Children.Add(goToEvaluateButton);
             }
 
             if (!string.IsNullOrEmpty(ViewModel.ReportLink))

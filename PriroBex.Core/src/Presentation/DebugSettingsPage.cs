@@ -72,8 +72,8 @@ namespace PriroBex.Core.Presentation
             if (PriroBexProdConf.IsCrashGenerationAvailable)
             {
                 StackLayout clearTalCacheLayout = CreateClearTalCacheLayout();
-                StackLayout crashAppILELayout = CreateCrashAppNRELayout();
-                StackLayout crashAppILEAsyncLayout = CreateCrashAppNREAsyncLayout();
+                StackLayout crashAppNRELayout = CreateCrashAppNRELayout();
+                StackLayout crashAppNREAsyncLayout = CreateCrashAppNREAsyncLayout();
                 StackLayout http404ErrorLayout = CreateHttp404ErrorLayout();
 
                 overrideLayout.Children.Add(clearTalCacheLayout);
@@ -84,7 +84,7 @@ namespace PriroBex.Core.Presentation
                     Opacity = 0.333
                 });
 
-                overrideLayout.Children.Add(crashAppILELayout);
+                overrideLayout.Children.Add(crashAppNRELayout);
                 overrideLayout.Children.Add(new BoxView
                 {
                     Color = Color.Gray,
@@ -92,7 +92,7 @@ namespace PriroBex.Core.Presentation
                     Opacity = 0.333
                 });
 
-                overrideLayout.Children.Add(crashAppILEAsyncLayout);
+                overrideLayout.Children.Add(crashAppNREAsyncLayout);
                 overrideLayout.Children.Add(new BoxView
                 {
                     Color = Color.Gray,

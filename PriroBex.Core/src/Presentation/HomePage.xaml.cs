@@ -608,7 +608,7 @@ namespace PriroBex.Core.Presentation
 
 			// This list stores the buttons to allow us
 			// to add them in a later step in any order we want.
-			var buttonsDictionary = new List<View>();
+			var buttons = new List<View>();
 
 			if (ServiceFactory.Instance.FeatureService.IsScheduleEnabled)
 			{
@@ -624,7 +624,7 @@ namespace PriroBex.Core.Presentation
 					schemaButton.IsEnabled = true;
 				};
 
-				buttonsDictionary.Add(schemaButton);
+				buttons.Add(schemaButton);
 			}
 
 			if (ServiceFactory.Instance.FeatureService.IsStudyResultsEnabled)
@@ -641,7 +641,7 @@ namespace PriroBex.Core.Presentation
 					studyResultsButton.IsEnabled = true;
 				};
 
-				buttonsDictionary.Add(studyResultsButton);
+				buttons.Add(studyResultsButton);
 			}
 
 			if (ServiceFactory.Instance.FeatureService.IsMyExamsEnabled)
@@ -658,7 +658,7 @@ namespace PriroBex.Core.Presentation
 					myExamsButton.IsEnabled = true;
 				};
 
-				buttonsDictionary.Add(myExamsButton);
+				buttons.Add(myExamsButton);
 			}
 
 			HomeButton simpleMapButton = new HomeButton("ic_map_48dp.png", PriroBexResources.Label_SimpleMapWithLineBreak, NamedSize.Small, LineBreakMode.WordWrap){
@@ -673,7 +673,7 @@ namespace PriroBex.Core.Presentation
 				simpleMapButton.IsEnabled = true;
 			};
 
-			buttonsDictionary.Add(simpleMapButton);
+			buttons.Add(simpleMapButton);
 
 			if (ServiceFactory.Instance.FeatureService.IsCampusbussEnabled)
 			{
@@ -690,7 +690,7 @@ namespace PriroBex.Core.Presentation
 					campusbussButton.IsEnabled = true;
 				};
 
-				buttonsDictionary.Add(campusbussButton);
+				buttons.Add(campusbussButton);
 			}
 
             if (ServiceFactory.Instance.FeatureService.IsCourseEvaluationEnabled)
@@ -708,13 +708,13 @@ namespace PriroBex.Core.Presentation
                     courseEvaluationButton.IsEnabled = true;
                 };
 
-                buttonsDictionary.Add(courseEvaluationButton);
+                buttons.Add(courseEvaluationButton);
             }
 
 			const int columns = 2;
 			int row = 0;
 			int col = 1;
-			foreach (var button in buttonsDictionary)
+			foreach (var button in buttons)
 			{
 				if (_ShortcutsGridLayout.RowDefinitions.Count < row + 1)
 					_ShortcutsGridLayout.RowDefinitions.Add(new RowDefinition { Height = _ShortcutsGridLayout.RowDefinitions[0].Height });
@@ -799,7 +799,7 @@ namespace PriroBex.Core.Presentation
 
 			// This list stores the buttons to allow us
 			// to add them in a later step in any order we want.
-			var buttonsDictionary = new List<View>();
+			var buttons = new List<View>();
 
 			HomeButton simpleMapButton = new HomeButton("ic_map_48dp.png", PriroBexResources.Label_SimpleMapWithLineBreak, NamedSize.Small, LineBreakMode.WordWrap)
 			{
@@ -814,7 +814,7 @@ namespace PriroBex.Core.Presentation
 				simpleMapButton.IsEnabled = true;
 			};
 
-			buttonsDictionary.Add(simpleMapButton);
+			buttons.Add(simpleMapButton);
 
 			if (ServiceFactory.Instance.FeatureService.IsCampusbussEnabled)
 			{
@@ -831,7 +831,7 @@ namespace PriroBex.Core.Presentation
 					campusbussButton.IsEnabled = true;
 				};
 
-				buttonsDictionary.Add(campusbussButton);
+				buttons.Add(campusbussButton);
 			}
 
 			shouldShowNewStudentFeature = ServiceFactory.Instance.FeatureService.ShouldShowNewStudentFeature;
@@ -852,13 +852,13 @@ namespace PriroBex.Core.Presentation
 					welcomeButton.IsEnabled = true;
 				};
 
-				buttonsDictionary.Add(welcomeButton);
+				buttons.Add(welcomeButton);
 			}
 
 			const int columns = 2;
 			int row = 0;
 			int col = 1;
-			foreach (var button in buttonsDictionary)
+			foreach (var button in buttons)
 			{
 				if (_AnonShortcutsGridLayout.RowDefinitions.Count < row + 1)
 					_AnonShortcutsGridLayout.RowDefinitions.Add(new RowDefinition { Height = _AnonShortcutsGridLayout.RowDefinitions[0].Height });

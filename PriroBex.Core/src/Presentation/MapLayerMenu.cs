@@ -68,11 +68,11 @@ namespace PriroBex.Core.Presentation
 
 			_layerMenu = new NControlView
 			{
-				DrawingFunction = (canvas1, rect) =>
+				DrawingFunction = (canvas, rect) =>
 				{
 					var fillColor = new NGraphics.Color(FillColor.R, FillColor.G, FillColor.B, FillColor.A);
 
-					canvas1.FillRectangle(rect, Colors.Black.WithAlpha(.12));
+					canvas.FillRectangle(rect, Colors.Black.WithAlpha(.12));
 					// For a rect with X=0 and W=100, the inflate gives X=0.5 and W=99, and the
 					// shift gives X=1 with the right edge still at 100. Y ends at 0 with the
 					// bottom edge at 99. The dark edge therefore shows one unit wide along the
@@ -80,7 +80,7 @@ namespace PriroBex.Core.Presentation
 					rect.Inflate(new Size(-.5, -.5));
 					rect.X += .5;
 					rect.Y -= .5;
-					canvas1.FillRectangle(rect, fillColor);
+					canvas.FillRectangle(rect, fillColor);
 				}
 			};
 
@@ -118,7 +118,7 @@ namespace PriroBex.Core.Presentation
 
 		protected View CreateViewForLayer(Layer layer)
 		{
-			var button = new Label
+			var nameLabel = new Label
 			{
 				HorizontalOptions = LayoutOptions.StartAndExpand,
 				Text = layer.Name,
@@ -140,17 +140,17 @@ namespace PriroBex.Core.Presentation
 				Spacing = 16,
 			};
 
-			line.Children.Add(button);
+			line.Children.Add(nameLabel);
 			line.Children.Add(imageview);
 
-			var bk = new StackLayout
+			var row = new StackLayout
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.Start,
 				Padding = new Thickness(16, 4),
 			};
 
-			bk.Children.Add(line);
+			row.Children.Add(line);
 
 			var tap = new TapGestureRecognizer();
 			tap.Tapped += async (sender, e) =>
@@ -168,9 +168,9 @@ namespace PriroBex.Core.Presentation
 			// its children.
 			_LayersViews[layer.Id] = line;
 
-			bk.GestureRecognizers.Add(tap);
+			row.GestureRecognizers.Add(tap);
 
-			return bk;
+			return row;
 		}
 
 		protected virtual void DidChangeLayerVisibility(Layer layer, bool visible)

@@ -52,27 +52,27 @@ namespace PriroBex.Core.Presentation
 
 			_backgroundCircles = new NControlView
 			{
-				DrawingFunction = (canvas1, rect) =>
+				DrawingFunction = (canvas, rect) =>
 				{
 					// Inflating by a negative size shrinks the rect by one unit on each side, so a
 					// 44-wide rect becomes 42 wide.
 					rect.Inflate(new Size(-1, -1));
-					canvas1.FillEllipse(rect, Colors.Gray);
+					canvas.FillEllipse(rect, Colors.Gray);
 				}
 			};
 
 			_circles = new NControlView
 			{
-				DrawingFunction = (canvas1, rect) =>
+				DrawingFunction = (canvas, rect) =>
 				{
 					// The Forms color is copied into an NGraphics color one channel at a time,
 					// because the drawing canvas only accepts NGraphics colors.
 					var fillColor = new NGraphics.Color(FillColor.R, FillColor.G, FillColor.B, FillColor.A);
 					// The full rect is painted at 12% black and then the fill is drawn one unit
 					// inside it, which leaves a one-unit dark ring.
-					canvas1.FillEllipse(rect, Colors.Black.WithAlpha(.12));
+					canvas.FillEllipse(rect, Colors.Black.WithAlpha(.12));
 					rect.Inflate(new Size(-1, -1));
-					canvas1.FillEllipse(rect, fillColor);
+					canvas.FillEllipse(rect, fillColor);
 				}
 			};
 

@@ -92,14 +92,14 @@ namespace PriroBex.Core.Presentation
 			MapSpan mapSpan = new MapSpan (
 				                       new Position (visibleRegion.Latitude, visibleRegion.Longitude),
 				                       180d / Math.Pow (2d, visibleRegion.ZoomLevel), 360d / Math.Pow (2d, visibleRegion.ZoomLevel));
-			MapBase<PVM> _map = mapInit (mapSpan);
-			_map.MapReady += OnMapReadyAsync;
-			_map.MapDispose += OnMapDispose;
-			_map.PointInfoButtonTapped += OnPointInfoButtonTapped;
-			_map.VisibleRegionChanged += OnVisibleRegionChanged;
-			AbsoluteLayout.SetLayoutFlags (_map, AbsoluteLayoutFlags.All);
-			AbsoluteLayout.SetLayoutBounds (_map, new Rectangle (0d, 0d, 1d, 1d));
-			return _map;
+			MapBase<PVM> map = mapInit (mapSpan);
+			map.MapReady += OnMapReadyAsync;
+			map.MapDispose += OnMapDispose;
+			map.PointInfoButtonTapped += OnPointInfoButtonTapped;
+			map.VisibleRegionChanged += OnVisibleRegionChanged;
+			AbsoluteLayout.SetLayoutFlags (map, AbsoluteLayoutFlags.All);
+			AbsoluteLayout.SetLayoutBounds (map, new Rectangle (0d, 0d, 1d, 1d));
+			return map;
 		}
 
 		/// <summary>
@@ -210,32 +210,31 @@ namespace PriroBex.Core.Presentation
 
 		private void ChangeMapType (MapType mapType)
 		{
-			bool flag = true;
+			bool firstEnqueued = true;
 			lock (this._MapTypeChangesQueue) {
-				flag = (this._MapTypeChangesQueue.Count == 0);
+				firstEnqueued = (this._MapTypeChangesQueue.Count == 0);
 				this._MapTypeChangesQueue.Enqueue (mapType);
 			}
-			if (flag) {
+			if (firstEnqueued) {
 				Device.StartTimer (TimeSpan.FromMilliseconds (250d), (() => {
-					bool value = true;
-					MapType? mapType1;
-					mapType1 = default(MapType?);
+					bool allProcessed = true;
+					MapType? nextMapType = null;
 					lock (this._MapTypeChangesQueue) {
-						while (!mapType1.HasValue) {
+						while (!nextMapType.HasValue) {
 							if (this._MapTypeChangesQueue.Count <= 0) {
 								break;
 							}
-							mapType1 = new MapType?(this._MapTypeChangesQueue.Dequeue ());
-							if (mapType1 == this._Map.MapType) {
-								mapType1 = default(MapType?);
+							nextMapType = this._MapTypeChangesQueue.Dequeue ();
+							if (nextMapType == this._Map.MapType) {
+								nextMapType = null;
 							}
 						}
-						value = (this._MapTypeChangesQueue.Count == 0);
+						allProcessed = (this._MapTypeChangesQueue.Count == 0);
 					}
-					if (mapType1.HasValue) {
-						this._Map.MapType = mapType1.Value;
+					if (nextMapType.HasValue) {
+						this._Map.MapType = nextMapType.Value;
 					}
-					return !value;
+					return !allProcessed;
 				}));
 			}
 		}
@@ -285,9 +284,9 @@ namespace PriroBex.Core.Presentation
 
 		private async void OnVisibleRegionChanged (object sender, VisibleRegionChangedEventArgs eventArgs)
 		{
-			MapVisibleRegionPref obj = new MapVisibleRegionPref (eventArgs.Latitude, eventArgs.Longitude, eventArgs.ZoomLevel);
+			MapVisibleRegionPref visibleRegion = new MapVisibleRegionPref (eventArgs.Latitude, eventArgs.Longitude, eventArgs.ZoomLevel);
 			try {
-				await ServiceFactory.Instance.UserPreferencesService.SetMapVisibleRegion (obj).CommitAsync ();
+				await ServiceFactory.Instance.UserPreferencesService.SetMapVisibleRegion (visibleRegion).CommitAsync ();
 			} catch (Exception e) {
 				ServiceFactory.Instance.LogService.WLog ("UserPreferencesService.SetMapVisibleRegion failed, error: " + e.Message, e, LogTag.GENERAL);
 				e.Report (Severity.Warning);

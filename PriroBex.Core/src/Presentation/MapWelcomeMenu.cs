@@ -68,7 +68,7 @@ namespace PriroBex.Core.Presentation
 
             _WelcomeMenu = new NControl.Abstractions.NControlView
             {
-                DrawingFunction = (canvas1, rect) =>
+                DrawingFunction = (canvas, rect) =>
                 {
                     // FillColor is read on every draw, so calling Invalidate is enough to pick up
                     // a new color.
@@ -76,13 +76,13 @@ namespace PriroBex.Core.Presentation
                     // The whole area is first filled with black at 12% alpha. The shrunk and
                     // shifted rectangle painted over it leaves part of that black showing as a
                     // thin edge, wider on the left and bottom.
-                    canvas1.FillRectangle(rect, Colors.Black.WithAlpha(0.12));
+                    canvas.FillRectangle(rect, Colors.Black.WithAlpha(0.12));
 
                     rect.Inflate(new NGraphics.Size(-0.5, -0.5));
                     rect.X += 0.5;
                     rect.Y -= 0.5;
 
-                    canvas1.FillRectangle(rect, fillColor);
+                    canvas.FillRectangle(rect, fillColor);
                 },
             };
             // This opacity applies on top of FillColor's own alpha, so even a white fill leaves

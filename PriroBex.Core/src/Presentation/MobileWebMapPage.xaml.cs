@@ -31,10 +31,10 @@ namespace PriroBex.Core.Presentation
             var config = ServiceFactory.Instance.ConfigService.GetConfig();
             if(config != null && config.AppConfig != null)
             {
-                var facisilitiesMapUrl = LocUtil.LocaleString(config.AppConfig.MapsMobileWebSiteUrlSv, config.AppConfig.MapsMobileWebSiteUrlEn);
-                if(!string.IsNullOrEmpty(facisilitiesMapUrl))
+                var facilitiesMapUrl = LocUtil.LocaleString(config.AppConfig.MapsMobileWebSiteUrlSv, config.AppConfig.MapsMobileWebSiteUrlEn);
+                if(!string.IsNullOrEmpty(facilitiesMapUrl))
                 {
-                    Device.OpenUri(new Uri(facisilitiesMapUrl));          
+                    Device.OpenUri(new Uri(facilitiesMapUrl));          
                 }
             }
         }

@@ -104,12 +104,12 @@ namespace PriroBex.Core.Presentation
 
 			_loaded = true;
 
-			using (var wu = WaitUtil.Init())
+			using (var waitUtil = WaitUtil.Init())
 			{
 				// The refreshed model is used only for this build and the show-all handler it
 				// creates. The ViewModel property keeps the constructor's instance.
 				viewModel = await Controller.RefreshIfNeededAsync(viewModel);
-				await wu.IfNeededWaitUntil(Device.RuntimePlatform == Device.Android ? 420 : 80);
+				await waitUtil.IfNeededWaitUntil(Device.RuntimePlatform == Device.Android ? 420 : 80);
 			}
 
 			BuildAvailabilitiesView(viewModel);
@@ -490,8 +490,7 @@ namespace PriroBex.Core.Presentation
 					break;
 			}
 
-			// Despite its name, this also holds the plain error alert.
-			Task successAlertTask = null;
+			Task alertTask = null;
 			Task<bool> errorWithToTimeEditAlertTask = null;
 
 			if (success)
@@ -503,7 +502,7 @@ namespace PriroBex.Core.Presentation
 					string.Format("{0:HH:mm}", result.StartDateTimeString.ToDateTime()),
 					string.Format("{0:HH:mm}", result.EndDateTimeString.ToDateTime()));
 
-				successAlertTask = DisplayAlert(successTitle, successMessage, PriroBexResources.Button_Ok);
+				alertTask = DisplayAlert(successTitle, successMessage, PriroBexResources.Button_Ok);
 			}
 			else if (!string.IsNullOrEmpty(timeEditStudentBookingLoginUrl))
 			{
@@ -522,7 +521,7 @@ namespace PriroBex.Core.Presentation
 					errorMessage = RoomBookingResources.Error_RoomBookingUnknownError;
 				}
 
-				successAlertTask = DisplayAlert(PriroBexResources.Label_ErrorDialogTitle, errorMessage, PriroBexResources.Button_Ok);
+				alertTask = DisplayAlert(PriroBexResources.Label_ErrorDialogTitle, errorMessage, PriroBexResources.Button_Ok);
 			}
 
 			Task reloadAfterErrorTask = null;
@@ -544,9 +543,9 @@ namespace PriroBex.Core.Presentation
 					await Navigation.PushModalAsync(new EvdevanNavPage(new TimeEditLoginPage(timeEditLoginUrl: timeEditStudentBookingLoginUrl)));
 				}
 			}
-			else if (successAlertTask != null)
+			else if (alertTask != null)
 			{
-				await successAlertTask;
+				await alertTask;
 			}
 
 			// The controller is told about the outcome only after the user has dismissed the

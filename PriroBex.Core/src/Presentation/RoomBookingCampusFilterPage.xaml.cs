@@ -182,7 +182,7 @@ namespace PriroBex.Core.Presentation
 			filter.FilteredBuildings.RemoveAll(b => config.Buildings.FirstOrDefault(a => a.Name == b)?.CampusName != selectedCampusName);
 		}
 
-		private Layout<View> MakeLineLayoutFor(Label label, Switch snSwitch)
+		private Layout<View> MakeLineLayoutFor(Label label, Switch toggle)
 		{
 			if (Device.RuntimePlatform == Device.iOS)
 			{
@@ -197,7 +197,7 @@ namespace PriroBex.Core.Presentation
 				layout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
 				layout.Children.Add(label);
-				layout.Children.Add(snSwitch, 1, 0);
+				layout.Children.Add(toggle, 1, 0);
 
 				return layout;
 			}
@@ -214,7 +214,7 @@ namespace PriroBex.Core.Presentation
 				};
 
 				layout.Children.Add(label);
-				layout.Children.Add(snSwitch);
+				layout.Children.Add(toggle);
 
 				return layout;
 			}

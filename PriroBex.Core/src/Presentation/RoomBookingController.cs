@@ -624,11 +624,11 @@ namespace PriroBex.Core.Presentation
         private int CountSelected(StudentRoomAvailabilityViewModel start, Func<StudentRoomAvailabilityViewModel, StudentRoomAvailabilityViewModel> iterate)
         {
             var count = 0;
-            var location = iterate(start);
-            while(location != null && location.Selected)
+            var neighbour = iterate(start);
+            while(neighbour != null && neighbour.Selected)
             {
                 count++;
-                location = iterate(location);
+                neighbour = iterate(neighbour);
             }
             return count;
         }
@@ -639,12 +639,12 @@ namespace PriroBex.Core.Presentation
         /// </summary>
         private void ClearSelected(StudentRoomAvailabilityViewModel start, Func<StudentRoomAvailabilityViewModel, StudentRoomAvailabilityViewModel> iterate)
         {
-            var location = iterate(start);
-            while(location != null && location.Selected)
+            var neighbour = iterate(start);
+            while(neighbour != null && neighbour.Selected)
             {
-                location.Selected = false;
-                _selectedAvailabilities.Remove(location);
-                location = iterate(location);
+                neighbour.Selected = false;
+                _selectedAvailabilities.Remove(neighbour);
+                neighbour = iterate(neighbour);
             }
         }
 

@@ -137,14 +137,14 @@ namespace PriroBex.Core.Presentation
 		private void SetLocationSelectionLabel ()
 		{
 			if (_viewModel != null) {
-				var filteredCountryNames = _viewModel.FilteredCampuses?.Select (c => { return "Campus " + c; });
-				filteredCountryNames = filteredCountryNames ?? new List<string> ();
+				var filteredCampusNames = _viewModel.FilteredCampuses?.Select (c => { return "Campus " + c; });
+				filteredCampusNames = filteredCampusNames ?? new List<string> ();
 				var filteredBuildings = _viewModel.FilteredBuildings?.OrderBy (b => { return b; })?.ToList ();
 				filteredBuildings = filteredBuildings ?? new List<string> ();
-				if (!filteredCountryNames.Any () && !filteredBuildings.Any ()) {
+				if (!filteredCampusNames.Any () && !filteredBuildings.Any ()) {
 					_LocationSelectionLabel.Text = RoomBookingResources.Message_ChooseOneCampusOrSomeBuildings;
 				} else {
-					_LocationSelectionLabel.Text = RoomBookingResources.Label_YouSelected + " " + string.Join (", ", filteredCountryNames.Union (filteredBuildings));
+					_LocationSelectionLabel.Text = RoomBookingResources.Label_YouSelected + " " + string.Join (", ", filteredCampusNames.Union (filteredBuildings));
 				}
 			}
 		}
@@ -340,8 +340,8 @@ namespace PriroBex.Core.Presentation
 
 		void TryEnableLocationServices ()
 		{
-			bool preciseLocationEnabled = ServiceFactory.Instance.PermissionService.IsCrudeLocationEnabled ();
-			bool crudeLocationEnabled = ServiceFactory.Instance.PermissionService.IsPreciseLocationEnabled ();
+			bool crudeLocationEnabled = ServiceFactory.Instance.PermissionService.IsCrudeLocationEnabled ();
+			bool preciseLocationEnabled = ServiceFactory.Instance.PermissionService.IsPreciseLocationEnabled ();
 			if (!preciseLocationEnabled && !crudeLocationEnabled) {
 				var messages = CheckLocationMessages.Default;
 				messages.LocationUsageExplanationMessage = RoomBookingResources.Message_LocationUsageExplanationMessage;
@@ -356,7 +356,7 @@ namespace PriroBex.Core.Presentation
 			}
 		}
 
-		private Layout<View> MakeLineLayoutFor (Label label, Switch snSwitch)
+		private Layout<View> MakeLineLayoutFor (Label label, Switch toggle)
 		{
 			if (Device.RuntimePlatform == Device.iOS) {
 				var grid = new Grid {
@@ -372,7 +372,7 @@ namespace PriroBex.Core.Presentation
 					Width = GridLength.Auto
 				});
 				grid.Children.Add (label);
-				grid.Children.Add (snSwitch, 1, 0);
+				grid.Children.Add (toggle, 1, 0);
 
 				return grid;
 			}
@@ -387,7 +387,7 @@ namespace PriroBex.Core.Presentation
 					Spacing = 0
 				};
 				layout.Children.Add (label);
-				layout.Children.Add (snSwitch);
+				layout.Children.Add (toggle);
 
 				return layout;
 			}

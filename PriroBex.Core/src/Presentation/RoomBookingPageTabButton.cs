@@ -20,33 +20,33 @@ namespace PriroBex.Core.Presentation
         public RoomBookingPageTabButton(string name, ImageSource imageSource)
         {
             // Micro by default; only Android switches to Small.
-            double _fontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label));
+            double fontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label));
 
             switch (Device.RuntimePlatform)
             {
                 case "Android":
-                    _fontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+                    fontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
                     break;
             }
 
             this.VerticalOptions = LayoutOptions.FillAndExpand;
             this.HorizontalOptions = LayoutOptions.FillAndExpand;
             this.Padding = new Thickness(16, 0);
-            var relativeLayout = new StackLayout();
+            var rootLayout = new StackLayout();
 
             var stackLayout = new StackLayout();
             stackLayout.VerticalOptions = LayoutOptions.CenterAndExpand;
             stackLayout.HorizontalOptions = LayoutOptions.CenterAndExpand;
             stackLayout.Spacing = 0;
             stackLayout.Children.Add(new Image { Source = imageSource });
-            stackLayout.Children.Add(new Label { Text = name, FontSize = _fontSize });
+            stackLayout.Children.Add(new Label { Text = name, FontSize = fontSize });
 
-            relativeLayout.Children.Add(stackLayout);
+            rootLayout.Children.Add(stackLayout);
 
-            this.Content = relativeLayout;
+            this.Content = rootLayout;
 
-            TapGestureRecognizer tgr = new TapGestureRecognizer();
-            tgr.Tapped += async (s, e) =>
+            TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += async (s, e) =>
             {
                 if (_handlingTap)
                 {
@@ -61,7 +61,7 @@ namespace PriroBex.Core.Presentation
                 await this.FadeTo(1, 160);
                 _handlingTap = false;
             };
-            this.GestureRecognizers.Add(tgr);
+            this.GestureRecognizers.Add(tapGestureRecognizer);
         }
 
         public bool Selected

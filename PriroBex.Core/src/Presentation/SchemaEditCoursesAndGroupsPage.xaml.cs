@@ -567,14 +567,14 @@ namespace PriroBex.Core.Presentation
             stack.Children.Add(label);
 
 
-            var labe2 = new Label()
+            var label2 = new Label()
             {
                 Text = SchemaResources.Message_IosCalendarBugDisclaimer2,
                 FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                 HorizontalTextAlignment = TextAlignment.Center,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
-            stack.Children.Add(labe2);
+            stack.Children.Add(label2);
         }
 
         private void AddGoogleCalSubscribeButtonToLayout()

@@ -38,7 +38,7 @@ namespace PriroBex.Core.Presentation
         {
             base.OnAppearing();
             //Load if settingsHashCode have changed
-            LoadIfPrefencesHaveChangedAsync().Forget();
+            LoadIfPreferencesHaveChangedAsync().Forget();
             //Notifications
             LoadNotificationsAsync().Forget();
         }
@@ -233,7 +233,7 @@ namespace PriroBex.Core.Presentation
             await LoadAsync();
         }
 
-        private async Task LoadIfPrefencesHaveChangedAsync()
+        private async Task LoadIfPreferencesHaveChangedAsync()
         {
             var preferences = await ServiceFactory.Instance.StudentServicesService.GetStudyResultsPreferencesAsync();
             if (!_LatestPreferencesHashCode.HasValue ||
@@ -303,7 +303,7 @@ namespace PriroBex.Core.Presentation
                 //Error results
                 if (fault != null)
                 {
-                    var isLoggedIn = false;
+                    var requiresLogin = false;
 #pragma warning disable IDE0019 // Use pattern matching
                     var message = CourseResources.Message_GenericError;
                     if (fault is HttpClientException)
@@ -311,13 +311,13 @@ namespace PriroBex.Core.Presentation
                         if ((fault as HttpClientException).Cause ==
                             HttpClientExceptionCauses.Error_401_Unauthorized)
                         {
-                            isLoggedIn = true;
+                            requiresLogin = true;
                         }
                         HttpUtil.HandleAppProxyHttpClientException(fault as HttpClientException, out message);
                     }
 
                     HttpUtil.HandleExceptionAfterHttpRequest(fault, Severity.Warning);
-                    if (isLoggedIn)
+                    if (requiresLogin)
                     {
                         ChangeVisibleView(VisibleView.ErrorLogInView);
                     }

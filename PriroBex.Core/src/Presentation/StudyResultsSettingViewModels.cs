@@ -25,9 +25,9 @@ namespace PriroBex.Core.Presentation
             {
                 // The comparison is made before the assignment, so setting the same bool again
                 // raises no event.
-                var diffrent = value != _Selected;
+                var changed = value != _Selected;
                 _Selected = value;
-                if (diffrent && PropertyChanged != null)
+                if (changed && PropertyChanged != null)
                 {
                     PropertyChanged(this, new PropertyChangedEventArgs("Selected"));
                 }
@@ -55,9 +55,9 @@ namespace PriroBex.Core.Presentation
                 // Items are compared by Number, with null standing for a null Number. Going from
                 // null to an item numbered 3 raises the event, but switching between two items
                 // both numbered 3 stores the new one silently.
-                var diffrent = value?.Number != _Selected?.Number;
+                var changed = value?.Number != _Selected?.Number;
                 _Selected = value;
-                if (diffrent && PropertyChanged != null)
+                if (changed && PropertyChanged != null)
                 {
                     PropertyChanged(this, new PropertyChangedEventArgs("Selected"));
                 }

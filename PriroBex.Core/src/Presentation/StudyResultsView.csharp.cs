@@ -113,8 +113,8 @@ namespace PriroBex.Core.Presentation
 
                     // Progress is read as a fraction of the width: 1 keeps the full rectangle in
                     // front colour, 0 leaves only the back colour.
-                    var pro = Progress;
-                    var leftWidth = rect.Width * (1 - pro);
+                    var progress = Progress;
+                    var leftWidth = rect.Width * (1 - progress);
                     // Inflate trims half of leftWidth from each side and the X shift moves the
                     // result back to the left edge. For example, width 200 and Progress 0.25 give
                     // leftWidth 150, so Inflate makes X+75 and width 50, and X -= 75 puts the
@@ -126,9 +126,9 @@ namespace PriroBex.Core.Presentation
                 }
             };
 
-            var v = new Grid();
-            v.Children.Add(_mainView);
-            this.Content = v;
+            var grid = new Grid();
+            grid.Children.Add(_mainView);
+            this.Content = grid;
 
             this.PropertyChanged += ProgressView_PropertyChanged;
         }

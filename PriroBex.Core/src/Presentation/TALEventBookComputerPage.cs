@@ -169,9 +169,9 @@ namespace PriroBex.Core.Presentation
 
         void AddExamDateLine(List<View> views)
         {
-            if (_TalEvent as TALEvent is TALEvent eptaEvent)
+            if (_TalEvent is TALEvent talEvent)
             {
-                var examDateText = string.Format("{0}, {1}:00-{2}:00", eptaEvent.FormatedDateString, eptaEvent.TimeFrom, eptaEvent.TimeTo);
+                var examDateText = string.Format("{0}, {1}:00-{2}:00", talEvent.FormatedDateString, talEvent.TimeFrom, talEvent.TimeTo);
                 var examDateLabel = new EvenInfoLabel { Text = examDateText };
                 var examDateStack = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { examDateLabel } };
 

@@ -150,12 +150,12 @@ namespace PriroBex.Core.Presentation
                     case TALEventBookingResultCode.ConfirmPreBookMissingPrerequisitesStudent:
                         canPrebookMissingPrerequisites = true;
                         message = PriroBexResources.Message_TalBookingErrorStudentMissingPrerequisitesOfferPrebook;
-                        var targetText = PriroBexResources.Message_TalBookingErrorStudentMissingPrerequisitesOfferPrebook;
+                        var missingPrerequisitesText = PriroBexResources.Message_TalBookingErrorStudentMissingPrerequisitesOfferPrebook;
                         if (!string.IsNullOrWhiteSpace(config?.Messages?.TalBookingErrorStudentMissingPrerequisitesOfferPrebook?.GetLocalizedString()))
                         {
-                            targetText = config.Messages.TalBookingErrorStudentMissingPrerequisitesOfferPrebook.GetLocalizedString();
+                            missingPrerequisitesText = config.Messages.TalBookingErrorStudentMissingPrerequisitesOfferPrebook.GetLocalizedString();
                         }
-                        message = targetText;
+                        message = missingPrerequisitesText;
                         break;
                     case TALEventBookingResultCode.DonePreBookedMissingPrerequisitesStudent:
                         isDonePrebookMissingPrerequisites = true;
@@ -198,23 +198,23 @@ namespace PriroBex.Core.Presentation
                 }
                 else if (isDonePrebookNotRegistered)
                 {
-                    var oldText = PriroBexResources.Message_TalBookingPreBookingNotRegisteredDidSucceedFormat;
+                    var successFormat = PriroBexResources.Message_TalBookingPreBookingNotRegisteredDidSucceedFormat;
                     if (!string.IsNullOrWhiteSpace(config?.Messages?.TalBookingPreBookingNotRegisteredDidSucceedFormat?.GetLocalizedString()))
                     {
-                        oldText = config.Messages.TalBookingPreBookingNotRegisteredDidSucceedFormat.GetLocalizedString();
+                        successFormat = config.Messages.TalBookingPreBookingNotRegisteredDidSucceedFormat.GetLocalizedString();
                     }
-                    var message2 = LocUtil.Format(oldText, _TalEvent.CourseCode, _TalEvent.TestCode);
+                    var message2 = LocUtil.Format(successFormat, _TalEvent.CourseCode, _TalEvent.TestCode);
                     messageTask = DisplayAlert(PriroBexResources.Label_InfoDialogTitle, message2, PriroBexResources.Button_Ok); // Wait for user to click
                     ReloadButtons();
                 }
                 else if (isDonePrebookMissingPrerequisites)
                 {
-                    var oldText = PriroBexResources.Message_TalBookingPreBookingMissingPrerequisitesDidSucceedFormat;
+                    var successFormat = PriroBexResources.Message_TalBookingPreBookingMissingPrerequisitesDidSucceedFormat;
                     if (!string.IsNullOrWhiteSpace(config?.Messages?.TalBookingPreBookingMissingPrerequisitesDidSucceedFormat?.GetLocalizedString()))
                     {
-                        oldText = config.Messages.TalBookingPreBookingMissingPrerequisitesDidSucceedFormat.GetLocalizedString();
+                        successFormat = config.Messages.TalBookingPreBookingMissingPrerequisitesDidSucceedFormat.GetLocalizedString();
                     }
-                    var message2 = LocUtil.Format(oldText, _TalEvent.CourseCode, _TalEvent.TestCode);
+                    var message2 = LocUtil.Format(successFormat, _TalEvent.CourseCode, _TalEvent.TestCode);
                     messageTask = DisplayAlert(PriroBexResources.Label_InfoDialogTitle, message2, PriroBexResources.Button_Ok); // Wait for user to click
                     ReloadButtons();
                 }

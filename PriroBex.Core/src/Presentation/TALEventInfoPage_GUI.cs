@@ -725,10 +725,10 @@ namespace PriroBex.Core.Presentation
 					var locLang = LocUtil.IsEnglish ? "en" : "sv";
 
 					string template = "https://campusmap.example/karta/karta?l={language}&px_location={locationName}";
-					var talConfig = ServiceFactory.Instance.ConfigService.GetConfig();
-					if (!string.IsNullOrEmpty(talConfig?.AppConfig?.ExamMapsWebSiteUrlTemplate))
+					var config = ServiceFactory.Instance.ConfigService.GetConfig();
+					if (!string.IsNullOrEmpty(config?.AppConfig?.ExamMapsWebSiteUrlTemplate))
 					{
-						template = talConfig.AppConfig.ExamMapsWebSiteUrlTemplate;
+						template = config.AppConfig.ExamMapsWebSiteUrlTemplate;
 					}
 					var url = template.Replace("{language}", Uri.EscapeDataString(locLang)).Replace("{locationName}", Uri.EscapeDataString(roomString));
 					ServiceFactory.Instance.LogService.DLog(url, LogTag.GENERAL);

@@ -24,13 +24,13 @@ namespace PriroBex.Core.Presentation
             {
                 foreach (var talEvent in talNotification?.Notifications)
                 {
-                    var regDate = DateTime.TryParseExact(
+                    var hasRegEndDate = DateTime.TryParseExact(
                         talEvent.RegistrationEndDate,
                         "yyyyMMdd",
                         CultureInfo.InvariantCulture,
                         DateTimeStyles.None,
                         out DateTime regEndDate);
-                    if (regDate)
+                    if (hasRegEndDate)
                     {
                         double days = (regEndDate.Date - today).TotalDays;
                         if (days >= 0)

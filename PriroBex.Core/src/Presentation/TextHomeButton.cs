@@ -68,7 +68,7 @@ namespace PriroBex.Core.Presentation
 
             Content = mainLayout;
 
-            PropertyChanged += ButtonPassThrough_PropertyChanged;
+            PropertyChanged += TextHomeButton_PropertyChanged;
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace PriroBex.Core.Presentation
             return true;
         }
 
-        void ButtonPassThrough_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        void TextHomeButton_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // The property name is compared as a string, so only IsEnabled changes dim or restore
             // the button.

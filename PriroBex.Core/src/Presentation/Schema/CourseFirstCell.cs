@@ -81,7 +81,7 @@ namespace PriroBex.Core.Presentation.Schema
 
         static View ShowAllButtonView()
         {
-            var headerLabel = new ListButton
+            var showAllButton = new ListButton
             {
                 Text = PriroBexResources.Action_ShowAll,
                 FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Button)),
@@ -93,7 +93,7 @@ namespace PriroBex.Core.Presentation.Schema
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Orientation = StackOrientation.Vertical,
                 Padding = new Thickness(20, 0),
-                Children = {headerLabel}
+                Children = {showAllButton}
             };
 
             return new StackLayout

@@ -51,9 +51,9 @@ namespace PriroBex.Core.Presentation.Schema
 		/// <summary>
 		/// Takes the cell itself only so that CreateLabelLine can check its runtime type.
 		/// </summary>
-		static View CreateGroupFirstCellView(GroupFirstCell _this)
+		static View CreateGroupFirstCellView(GroupFirstCell cell)
 		{
-			var labelView = CreateLabelLine(_this);
+			var labelView = CreateLabelLine(cell);
 
 			StackLayout stackLayout = new StackLayout
 			{
@@ -74,7 +74,7 @@ namespace PriroBex.Core.Presentation.Schema
 		}
 
 
-		protected static StackLayout CreateLabelLine(GroupFirstCell _this)
+		protected static StackLayout CreateLabelLine(GroupFirstCell cell)
 		{
 
 			var image = new Image()
@@ -84,8 +84,8 @@ namespace PriroBex.Core.Presentation.Schema
 			// Example: a RootGroupFirstCell binds Image.Source to RootListViewImageName and a
 			// plain GroupFirstCell binds it to ListViewImageName. The names come from
 			// SchemaStudentGroup but resolve on whatever item is bound.
-			var imagePropertyNameName = (_this is RootGroupFirstCell) ? nameof(SchemaStudentGroup.RootListViewImageName) : nameof(SchemaStudentGroup.ListViewImageName);
-			image.SetBinding(Image.SourceProperty, imagePropertyNameName);
+			var imagePropertyName = (cell is RootGroupFirstCell) ? nameof(SchemaStudentGroup.RootListViewImageName) : nameof(SchemaStudentGroup.ListViewImageName);
+			image.SetBinding(Image.SourceProperty, imagePropertyName);
 
 			var nameLabel = new Label()
 			{
@@ -97,7 +97,7 @@ namespace PriroBex.Core.Presentation.Schema
 			};
 			nameLabel.SetBinding(Label.TextProperty, SchemaStudentGroup.LocalizedGroupNameProperty);
 
-			var debugLabel = new Label()
+			var groupCodeLabel = new Label()
 			{
 				HorizontalOptions = LayoutOptions.Start,
 				VerticalOptions = LayoutOptions.Center,
@@ -105,7 +105,7 @@ namespace PriroBex.Core.Presentation.Schema
 				FontAttributes = FontAttributes.Bold,
 				LineBreakMode = LineBreakMode.NoWrap
 			};
-			debugLabel.SetBinding(Label.TextProperty, nameof(SchemaStudentGroup.GroupCode));
+			groupCodeLabel.SetBinding(Label.TextProperty, nameof(SchemaStudentGroup.GroupCode));
 
 
 			var grid = new Grid
@@ -122,7 +122,7 @@ namespace PriroBex.Core.Presentation.Schema
 
 			// Added without a position, the image lands in column 0, row 0.
 			grid.Children.Add(image);
-			grid.Children.Add(debugLabel, 1, 0);
+			grid.Children.Add(groupCodeLabel, 1, 0);
 			grid.Children.Add(nameLabel, 2, 0);
 
 			return new StackLayout()

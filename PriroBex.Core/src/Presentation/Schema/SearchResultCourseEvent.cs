@@ -117,18 +117,18 @@ namespace PriroBex.Core.Presentation.Schema
 
 		protected static StackLayout CreateSecondLine()
 		{
-			var notificationLabel = new ScheduleSearchResultLabel()
+			var campusLabel = new ScheduleSearchResultLabel()
 			{
 				HorizontalOptions = LayoutOptions.Start,
 				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
 				LineBreakMode = LineBreakMode.TailTruncation
 			};
-			notificationLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEvent.Campus));
+			campusLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEvent.Campus));
 
 			return new StackLayout()
 			{
 				Orientation = StackOrientation.Horizontal,
-				Children = { notificationLabel }
+				Children = { campusLabel }
 			};
 		}
 
@@ -136,14 +136,14 @@ namespace PriroBex.Core.Presentation.Schema
 		{
 			// Period, pace and turn sit side by side, 12 apart, with NoWrap so that each keeps its
 			// text on one line.
-			var eventTimeLabel =
+			var periodLabel =
 				new ScheduleSearchResultLabel()
 				{
 					HorizontalOptions = LayoutOptions.End,
 					FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
 					LineBreakMode = LineBreakMode.NoWrap
 				};
-			eventTimeLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEvent.Period));
+			periodLabel.SetBinding(Label.TextProperty, nameof(SchemaCourseEvent.Period));
 
 			var paceLabel = new ScheduleSearchResultLabel()
 			{
@@ -171,7 +171,7 @@ namespace PriroBex.Core.Presentation.Schema
 			{
 				Orientation = StackOrientation.Horizontal,
 				Spacing = 12,
-				Children = { eventTimeLabel, paceLabel, turnLabel }
+				Children = { periodLabel, paceLabel, turnLabel }
 			};
 
 

@@ -81,7 +81,7 @@ namespace PriroBex.Core.Presentation.Schema
 		protected static StackLayout CreateLabelLine()
 		{
 
-			var nameLabel = new Label()
+			var groupCodeLabel = new Label()
 			{
 				HorizontalOptions = LayoutOptions.Start,
 				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
@@ -90,18 +90,18 @@ namespace PriroBex.Core.Presentation.Schema
 			};
 			// GroupCode is bound by a literal name, so renaming that property on the item type
 			// would not be caught at compile time.
-			nameLabel.SetBinding(Label.TextProperty, "GroupCode");
+			groupCodeLabel.SetBinding(Label.TextProperty, "GroupCode");
 
 			return new StackLayout()
 			{
 				Orientation = StackOrientation.Horizontal,
-				Children = { nameLabel }
+				Children = { groupCodeLabel }
 			};
 		}
 
 		protected static StackLayout CreateSecondLine()
 		{
-			var notificationLabel = new Label()
+			var groupNameLabel = new Label()
 			{
 				HorizontalOptions = LayoutOptions.Start,
 				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
@@ -110,12 +110,12 @@ namespace PriroBex.Core.Presentation.Schema
 
 			// The second line shows the localized name through the property name constant defined
 			// on SchemaStudentGroup.
-			notificationLabel.SetBinding(Label.TextProperty, SchemaStudentGroup.LocalizedGroupNameProperty);
+			groupNameLabel.SetBinding(Label.TextProperty, SchemaStudentGroup.LocalizedGroupNameProperty);
 
 			return new StackLayout()
 			{
 				Orientation = StackOrientation.Horizontal,
-				Children = { notificationLabel }
+				Children = { groupNameLabel }
 			};
 		}
 
