@@ -128,8 +128,7 @@ namespace PriroBex.Core.Presentation
 
             _OverrideDatePicker.DateSelected += (sender, e) =>
             {
-                string newOverrideDate = e.NewDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
-                TestService.Instance.OverrideDateString = newOverrideDate;
+                TestService.Instance.OverrideDateString = e.NewDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
             };
 
             return CreateLineLayout("Override date:", _OverrideDatePicker);
@@ -152,8 +151,7 @@ namespace PriroBex.Core.Presentation
 
             _OverrideNinEntry.Unfocused += (sender, e) =>
             {
-                string newOverrideNIN = _OverrideNinEntry.Text;
-                TestService.Instance.OverrideNIN = newOverrideNIN;
+                TestService.Instance.OverrideNIN = _OverrideNinEntry.Text;
             };
 
             return CreateLineLayout("Override NIN:", _OverrideNinEntry);
@@ -176,8 +174,7 @@ namespace PriroBex.Core.Presentation
 
             _OverrideLinEntry.Unfocused += (sender, e) =>
             {
-                string newOverrideLIN = _OverrideLinEntry.Text;
-                TestService.Instance.OverrideLIN = newOverrideLIN;
+                TestService.Instance.OverrideLIN = _OverrideLinEntry.Text;
             };
 
             return CreateLineLayout("Override LIN:", _OverrideLinEntry);

@@ -68,7 +68,7 @@ namespace PriroBex.Core.Presentation
 
 		protected virtual void BuildToolbar ()
 		{
-			this._JumpToToolbarItem = new ToolbarItem (PriroBexResources.Label_Login, "ic_explore_white.png", (Action)(() => ShowCampusMenuAsync ().Forget ()), ToolbarItemOrder.Default, 0);
+			this._JumpToToolbarItem = new ToolbarItem (PriroBexResources.Label_Login, "ic_explore_white.png", () => ShowCampusMenuAsync ().Forget (), ToolbarItemOrder.Default, 0);
 			this.ToolbarItems.Add (this._JumpToToolbarItem);
 		}
 

@@ -8,9 +8,7 @@ namespace PriroBex.Core.Presentation
 	{
 		public MenuItemCell()
 		{
-			StackLayout sLayout = CreateMenuItemLayout();
-
-			this.View = sLayout;
+			this.View = CreateMenuItemLayout();
 		}
 
 		private static StackLayout CreateMenuItemLayout()

@@ -340,7 +340,7 @@ namespace PriroBex.Core.Presentation
 			listView.SeparatorVisibility = SeparatorVisibility.None;
 
 			// Put list in container StackLayout
-			StackLayout listTopShowTextCont = new StackLayout
+			return new StackLayout
 			{
 				Orientation = StackOrientation.Vertical,
 				VerticalOptions = LayoutOptions.StartAndExpand,
@@ -357,8 +357,6 @@ namespace PriroBex.Core.Presentation
 
 				},
 			};
-
-			return listTopShowTextCont;
 		}
 	}
 }

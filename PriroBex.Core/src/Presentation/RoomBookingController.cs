@@ -138,8 +138,7 @@ namespace PriroBex.Core.Presentation
             StudentRoom refreshedRoom = null;
             try
             {
-                var refreshedRoomResult = await ServiceFactory.Instance.RoomBookingService.GetRoomAsync(viewModel.ExtId);
-                refreshedRoom = refreshedRoomResult;
+                refreshedRoom = await ServiceFactory.Instance.RoomBookingService.GetRoomAsync(viewModel.ExtId);
             }
             catch (Exception ex)
             {

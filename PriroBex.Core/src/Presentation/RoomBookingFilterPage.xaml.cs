@@ -49,8 +49,7 @@ namespace PriroBex.Core.Presentation
 			if (isSearchView) {
 				_SearchBar.BindingContext = new SearchBarViewModel (
 					() => {
-						var searchTerm = _SearchBar.Text;
-						_viewModel.SearchTerm = searchTerm;
+						_viewModel.SearchTerm = _SearchBar.Text;
 						if (_closing) {
 							return;
 						}

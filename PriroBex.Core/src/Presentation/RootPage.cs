@@ -332,8 +332,6 @@ namespace PriroBex.Core.Presentation
 		}
 
 		public void ShowTALTodaysEventsPage() {
-			var v = TALTodaysEventsPage;
-
 			this.NavigateTo(TALTodaysEventsPage);
 		}
 

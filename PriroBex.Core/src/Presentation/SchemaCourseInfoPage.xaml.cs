@@ -135,12 +135,11 @@ namespace PriroBex.Core.Presentation
 
 		private void AddOnOffSwitch()
 		{
-			string courseName = SchemaResources.Label_ChooseCourse;
 			var courseLabel = new Label()
 			{
 				VerticalOptions = LayoutOptions.CenterAndExpand,
 				FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
-				Text = courseName
+				Text = SchemaResources.Label_ChooseCourse
 			};
 			_OnOffSwitch = new Switch()
 			{

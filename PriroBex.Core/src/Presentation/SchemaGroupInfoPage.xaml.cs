@@ -99,11 +99,11 @@ namespace PriroBex.Core.Presentation
                 SchemaStudentGroup updatedGroup = null;
                 if (_StudentGroup is SchemaStudentGroupWithCourseEvents)
                 {
-                    updatedGroup = ((IEnumerable<SchemaStudentGroupWithCourseEvents>)eventArgs.Data.StudentGroups).Where(x => x.ExtID.Equals(_StudentGroup.ExtID)).FirstOrDefault();
+                    updatedGroup = eventArgs.Data.StudentGroups.Where(x => x.ExtID.Equals(_StudentGroup.ExtID)).FirstOrDefault();
                 }
                 else if (_StudentGroup is SchemaStudentGroupLeaf)
                 {
-                    updatedGroup = (((IEnumerable<SchemaCourseEventWithGroups>)eventArgs.Data.CourseEvents)
+                    updatedGroup = (eventArgs.Data.CourseEvents
                         .Where(x => x.ExtID.Equals(((SchemaStudentGroupLeaf)_StudentGroup).ParentCourseEvent.ExtID))
                         .FirstOrDefault())?.StudentGroups.Where(x => x.ExtID.Equals(_StudentGroup.ExtID)).FirstOrDefault();
                 }

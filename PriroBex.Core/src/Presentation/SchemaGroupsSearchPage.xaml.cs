@@ -223,7 +223,6 @@ namespace PriroBex.Core.Presentation
 
             if (fault != null)
             {
-                var showLoginView = false;
                 var message = SchemaResources.Message_GroupsSearchError;
                 var invalidTokenFault = false;
                 if (fault is HttpClientException)

@@ -48,7 +48,7 @@ namespace PriroBex.Core.Presentation
         protected override void LoadView()
         {
             this.Title = PriroBexResources.Label_MyExams;
-            Icon = (FileImageSource)"ic_assignments.png";
+            Icon = "ic_assignments.png";
 
 
             var bookedListView = new ListView { RowHeight = (int)UserPrefScaleHelper.GetScaledSize(64) };

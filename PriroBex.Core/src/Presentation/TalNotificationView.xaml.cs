@@ -103,8 +103,7 @@ namespace PriroBex.Core.Presentation
         {
             await Navigation.PushAsync(page);
 
-            var dpb = page as DetailPageBase;
-            dpb?.OnNavigating();
+            (page as DetailPageBase)?.OnNavigating();
         }
     }
 }

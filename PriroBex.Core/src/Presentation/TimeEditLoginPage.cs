@@ -26,8 +26,7 @@ namespace PriroBex.Core.Presentation
 
             try
             {
-                var uriSource = new Uri(TimeEditLoginUrl);
-                _WebView.Source = uriSource;
+                _WebView.Source = new Uri(TimeEditLoginUrl);
             }
             catch (Exception ex)
             {
