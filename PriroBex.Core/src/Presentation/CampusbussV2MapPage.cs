@@ -218,7 +218,7 @@ namespace PriroBex.Core.Presentation
                 FullName = bs.BusStopName, //the name displayed to the user when tapping the marker
                 Title = bs.BusStopName,
                 Icon = LMPointIcon.Default,
-                Layers = new List<string> { "MainLayerId" }, //the layer that the bus stops should be located in
+                Layers = new List<string> { LiveBusMap.MainLayerId }, //the layer that the bus stops should be located in
                 ZoomLevel = 10, //0 = world, 20=building, 10=general street level
                 Latitude = bs.BusStopLocationLat,
                 Longitude = bs.BusStopLocationLon,

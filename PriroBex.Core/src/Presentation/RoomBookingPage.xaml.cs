@@ -34,7 +34,7 @@ namespace PriroBex.Core.Presentation
 
     private void TabSelected(object sender, int tabIndex)
     {
-      if (tabIndex == 0) {
+      if (tabIndex == RoomBookingPageTabSelectorView.SearchAndBookTab) {
         _RoomBookingSearchListView.IsVisible = true;
         if (!ToolbarItems.Contains(_FilterToolbarItem)) {
           ToolbarItems.Add(_FilterToolbarItem);
@@ -44,7 +44,7 @@ namespace PriroBex.Core.Presentation
         }
         _MyRoomBookingsView.IsVisible = false;
       }
-      else if (tabIndex == 1) {
+      else if (tabIndex == RoomBookingPageTabSelectorView.MyBookingsTab) {
         _RoomBookingSearchListView.IsVisible = false;
         if (ToolbarItems.Contains(_FilterToolbarItem)) {
           ToolbarItems.Remove(_FilterToolbarItem);

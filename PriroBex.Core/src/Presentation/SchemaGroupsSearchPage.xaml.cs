@@ -32,7 +32,7 @@ namespace PriroBex.Core.Presentation
 
                 // Initialize list view model
                 _StudentGroupCollection = new ObservableCollection<SchemaStudentGroup>();
-                _ResultGroupsListView.RowHeight = (int)UserPrefScaleHelper.GetScaledSize(72, 1.1);
+                _ResultGroupsListView.RowHeight = UserPrefScaleHelper.RowHeight72px;
                 // Bind list view
                 _ResultGroupsListView.ItemsSource = _StudentGroupCollection;
                     _ResultGroupsListView.ItemTemplate = new DataTemplate(typeof(Presentation.Schema.SearchResultStudentGroup));

@@ -75,7 +75,7 @@ namespace PriroBex.Core.Presentation
 
 			var listView = new ListView
 			{
-				RowHeight = (int)(UserPrefScaleHelper.GetScaledSize(64, 1.1)),
+				RowHeight = UserPrefScaleHelper.RowHeight64px,
 				BackgroundColor = Color.Transparent
 			};
 
