@@ -70,7 +70,7 @@ namespace Evdevan.Campusbuss.Client
 
         #region GET DEPARTURES
 
-        public List<CBDeparture> GetDeparturesFrom(int busStopId, string[] stopPlatformIds = null, DateTime? @when = null, int limit = 10)
+        public List<CBDeparture> GetDeparturesFrom(int busStopId, string[] stopPlatformIds = null, DateTime? when = null, int limit = 10)
         {
             if (FakeDate.HasValue)
             {
@@ -142,19 +142,19 @@ namespace Evdevan.Campusbuss.Client
 
         public async Task<CBRoute> GetRouteInformationAsync(string routeId)
         {
-            var otsgoLineStops = await ExecAsync("OstgoGetLineStops", async () =>
+            var ostgoLineStops = await ExecAsync("OstgoGetLineStops", async () =>
             {
                 return await OstgoGetLineStopsAsync(routeId);
             });
 
-            return ParseRouteInformation(otsgoLineStops);
+            return ParseRouteInformation(ostgoLineStops);
         }
 
-        private CBRoute ParseRouteInformation(List<OstgoLineStop> otsgoLineStops)
+        private CBRoute ParseRouteInformation(List<OstgoLineStop> ostgoLineStops)
         {
             try
             {
-                var route = Mapper.Map(otsgoLineStops);
+                var route = Mapper.Map(ostgoLineStops);
 
                 if (route != null && route.BusStops != null)
                 {

@@ -80,11 +80,10 @@ namespace Evdevan.Campusbuss.Client
                 campusbussBusStops.Add(Map(ostgoLineStop));
             }
 
-            var campusbussBusStop = new CBRoute()
+            return new CBRoute()
             {
                 BusStops = campusbussBusStops
             };
-            return campusbussBusStop;
         }
 
         public static CBRouteBusStop Map(OstgoLineStop ostgoLineStop)

@@ -51,8 +51,8 @@ namespace PriroBex.Core.DataAccess
 		public ConfigDTO GetEmbeddedConfig ()
 		{
 			ServiceFactory.Instance.LogService.WLog ("Reading config from bundle", LogTag.GENERAL);
-			var assembyPriroBex = typeof(ConfigDao).GetTypeInfo().Assembly;
-			var stream = assembyPriroBex.GetManifestResourceStream ("PriroBex.Core.Resources.config.json");
+			var assembly = typeof(ConfigDao).GetTypeInfo().Assembly;
+			var stream = assembly.GetManifestResourceStream ("PriroBex.Core.Resources.config.json");
 			var text = "";
 			using (var reader = new System.IO.StreamReader (stream)) {
 				text = reader.ReadToEnd ();
@@ -101,8 +101,8 @@ namespace PriroBex.Core.DataAccess
         public NewStudentConfig GetEmbeddedNewStudentConfig()
         {
             ServiceFactory.Instance.LogService.WLog("Reading config from bundle", LogTag.GENERAL);
-            var assembyPriroBex = typeof(ConfigDao).GetTypeInfo().Assembly;
-			var stream = assembyPriroBex.GetManifestResourceStream("PriroBex.Core.Resources.newstudent.json");
+            var assembly = typeof(ConfigDao).GetTypeInfo().Assembly;
+			var stream = assembly.GetManifestResourceStream("PriroBex.Core.Resources.newstudent.json");
             string text = "";
             using (var reader = new StreamReader(stream))
             {
@@ -301,8 +301,8 @@ namespace PriroBex.Core.DataAccess
         public GeoData GetEmbeddedGeoData()
         {
             ServiceFactory.Instance.LogService.WLog("Reading geo data from bundle", LogTag.GENERAL);
-			var assembyPriroBex = typeof(ConfigDao).GetTypeInfo().Assembly;
-			var stream = assembyPriroBex.GetManifestResourceStream ("PriroBex.Core.Resources.geodata.json");
+			var assembly = typeof(ConfigDao).GetTypeInfo().Assembly;
+			var stream = assembly.GetManifestResourceStream ("PriroBex.Core.Resources.geodata.json");
             string text = "";
             using (var reader = new System.IO.StreamReader(stream)) {
                 text = reader.ReadToEnd();
@@ -317,8 +317,8 @@ namespace PriroBex.Core.DataAccess
 		private T ReadBundleResource<T>(string resourceName)
         {
             ServiceFactory.Instance.LogService.WLog("Reading " + resourceName + " config from bundle", LogTag.GENERAL);
-			var assembyPriroBex = typeof(ConfigDao).GetTypeInfo().Assembly;
-			var stream = assembyPriroBex.GetManifestResourceStream ("PriroBex.Core.Resources." + resourceName + ".json");
+			var assembly = typeof(ConfigDao).GetTypeInfo().Assembly;
+			var stream = assembly.GetManifestResourceStream ("PriroBex.Core.Resources." + resourceName + ".json");
             string text = "";
             using (var reader = new System.IO.StreamReader(stream)) {
                 text = reader.ReadToEnd();

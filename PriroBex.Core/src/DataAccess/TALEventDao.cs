@@ -44,8 +44,8 @@ namespace PriroBex.Core.DataAccess
 
 		public async Task<TALEventPreBooking> GetPreBookingByIdAsync(int eventId)
 		{
-			var exsistingTalEvents = (await GetMyEventsAsync())?.PreBookedTalEvents;
-			return exsistingTalEvents?.FirstOrDefault(pb => pb.EventId == eventId);
+			var preBookings = (await GetMyEventsAsync())?.PreBookedTalEvents;
+			return preBookings?.FirstOrDefault(pb => pb.EventId == eventId);
 		}
 
 	    public TALEvent GetEventById(int eventId)

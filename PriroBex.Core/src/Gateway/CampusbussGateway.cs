@@ -23,9 +23,9 @@ namespace PriroBex.Core.Gateway
     {
         private CampusbussClient _CBClient;
 
-        public CampusbussGateway(CampusbussConfig campbusbussConfig)
+        public CampusbussGateway(CampusbussConfig campusbussConfig)
         {
-            _CBClient = new CampusbussClient(campbusbussConfig);
+            _CBClient = new CampusbussClient(campusbussConfig);
         }
 
         public async Task<IEnumerable<CBDeparture>> 

@@ -62,8 +62,7 @@ namespace PriroBex.Core.Model
 			DateTime? result = null;
 			try
 			{
-				var formattedDate = DateTime.ParseExact(dateString, "yyyy'-'MM'-'dd", CultureInfo.InvariantCulture, DateTimeStyles.None);
-				result = formattedDate;
+				result = DateTime.ParseExact(dateString, "yyyy'-'MM'-'dd", CultureInfo.InvariantCulture, DateTimeStyles.None);
 			}
 			catch (Exception)
 			{

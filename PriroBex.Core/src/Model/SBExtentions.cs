@@ -13,25 +13,25 @@ namespace PriroBex.Core.Model
 	{
 		#region Utils
 
-		public static bool IsCriterionCourseEventWithExtId(this AlbeNor.Model.API.Schema.SBCriterionDTO critertionDto, string extId)
+		public static bool IsCriterionCourseEventWithExtId(this AlbeNor.Model.API.Schema.SBCriterionDTO criterionDto, string extId)
 		{
 			if (extId == null)
 			{
 				return false;
 			}
 
-			if (critertionDto.IsGroupFirst) 
+			if (criterionDto.IsGroupFirst) 
 			{
 				return false;
 			}
 
 			// Courses - isSelected
-			if (critertionDto.CriterionCourseEvents == null)
+			if (criterionDto.CriterionCourseEvents == null)
 			{
 				return false;
 			}
 
-			foreach (var courseEvent in critertionDto.CriterionCourseEvents)
+			foreach (var courseEvent in criterionDto.CriterionCourseEvents)
 			{
 				if (extId.Equals(courseEvent.ExtId))
 				{
@@ -42,29 +42,29 @@ namespace PriroBex.Core.Model
 			return false;
 		}
 
-		public static bool IsCriterionCourseEventStudentGroup(this AlbeNor.Model.API.Schema.SBCriterionDTO critertionDto, string courseExtId, string groupExtId)
+		public static bool IsCriterionCourseEventStudentGroup(this AlbeNor.Model.API.Schema.SBCriterionDTO criterionDto, string courseExtId, string groupExtId)
 		{
 			if (courseExtId == null ||groupExtId == null)
 			{
 				return false;
 			}
 
-			if (critertionDto.IsGroupFirst) 
+			if (criterionDto.IsGroupFirst) 
 			{
 				return false;
 			}
 
 			// Courses
-			if (critertionDto.CriterionCourseEvents == null || critertionDto.CriterionStudentGroups == null)
+			if (criterionDto.CriterionCourseEvents == null || criterionDto.CriterionStudentGroups == null)
 			{
 				return false;
 			}
 
-			foreach (var courseEvent in critertionDto.CriterionCourseEvents)
+			foreach (var courseEvent in criterionDto.CriterionCourseEvents)
 			{
 				if (courseExtId.Equals(courseEvent.ExtId))
 				{
-					foreach (var studentGroup in critertionDto.CriterionStudentGroups)
+					foreach (var studentGroup in criterionDto.CriterionStudentGroups)
 					{
 						if (groupExtId.Equals(studentGroup.ExtId))
 						{
@@ -80,25 +80,25 @@ namespace PriroBex.Core.Model
 		}
 
 
-		public static bool IsCriterionStudentGroupWithExtId(this AlbeNor.Model.API.Schema.SBCriterionDTO critertionDto, string extId)
+		public static bool IsCriterionStudentGroupWithExtId(this AlbeNor.Model.API.Schema.SBCriterionDTO criterionDto, string extId)
 		{
 			if (extId == null)
 			{
 				return false;
 			}
 
-			if (!critertionDto.IsGroupFirst) 
+			if (!criterionDto.IsGroupFirst) 
 			{
 				return false;
 			}
 
 			// groups - isSelected
-			if (critertionDto.CriterionStudentGroups == null) 
+			if (criterionDto.CriterionStudentGroups == null) 
 			{
 				return false;
 			}
 
-			foreach (var studentGroup in critertionDto.CriterionStudentGroups)
+			foreach (var studentGroup in criterionDto.CriterionStudentGroups)
 			{
 				if (extId.Equals(studentGroup.ExtId))
 				{
@@ -110,28 +110,28 @@ namespace PriroBex.Core.Model
 
 			}
 
-		public static bool IsCriterionStudentGroupCourseEvent(this AlbeNor.Model.API.Schema.SBCriterionDTO critertionDto, string groupExtId, string courseExtId)
+		public static bool IsCriterionStudentGroupCourseEvent(this AlbeNor.Model.API.Schema.SBCriterionDTO criterionDto, string groupExtId, string courseExtId)
 		{
 			if (groupExtId == null || courseExtId == null)
 			{
 				return false;
 			}
 
-			if (!critertionDto.IsGroupFirst)
+			if (!criterionDto.IsGroupFirst)
 			{
 				return false;
 			}
 
-			if (critertionDto.CriterionStudentGroups == null || critertionDto.CriterionCourseEvents == null)
+			if (criterionDto.CriterionStudentGroups == null || criterionDto.CriterionCourseEvents == null)
 			{
 				return false;
 			}
 
-			foreach (var studentGroup in critertionDto.CriterionStudentGroups)
+			foreach (var studentGroup in criterionDto.CriterionStudentGroups)
 			{
 				if (groupExtId.Equals(studentGroup.ExtId))
 				{
-					foreach (var courseEvent in critertionDto.CriterionCourseEvents)
+					foreach (var courseEvent in criterionDto.CriterionCourseEvents)
 					{
 						if (courseExtId.Equals(courseEvent.ExtId))
 						{

@@ -2,7 +2,7 @@ namespace PriroBex.Core.Model
 {
 	public class SchemaMyCriteriaContext
 	{
-		private int _cpt;
+		private int _depth;
 
 		public SchemaMyCriteria MyCriteria { get; set; }
 
@@ -12,16 +12,16 @@ namespace PriroBex.Core.Model
 
 		public SchemaMyCriteriaContext Enter()
 		{
-			_cpt ++;
+			_depth ++;
 
 			return this;
 		}
 
 		public bool Leave()
 		{
-			_cpt --;
+			_depth --;
 
-			return _cpt <= 0;
+			return _depth <= 0;
 		}
 
 	}

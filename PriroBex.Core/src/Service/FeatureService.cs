@@ -102,8 +102,7 @@ namespace PriroBex.Core.Service
         {
             get
             {
-                var hasKalasConfig = IsKalasPeriod;
-                return hasKalasConfig;
+                return IsKalasPeriod;
             }
         }
 

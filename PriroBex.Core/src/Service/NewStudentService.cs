@@ -58,23 +58,23 @@ namespace PriroBex.Core.Service
                 return false;
             }
 
-            var ids1 = newStudentUserData.NewStudentConfig.CheckboxItems.Select(x => x.ID).ToList();
-            var ids2 = newStudentConfig.CheckboxItems.Select(x => x.ID).ToList();
+            var savedIds = newStudentUserData.NewStudentConfig.CheckboxItems.Select(x => x.ID).ToList();
+            var latestIds = newStudentConfig.CheckboxItems.Select(x => x.ID).ToList();
 
-            if (ids1.Count > ids2.Count)
+            if (savedIds.Count > latestIds.Count)
             {
                 return false;
             }
-            else if (ids1.Count < ids2.Count)
+            else if (savedIds.Count < latestIds.Count)
             {
-                var idsInIds1ButNotInIds2 = ids1.Except(ids2).Count();
-                return idsInIds1ButNotInIds2 == 0;
+                var savedIdsMissingFromLatest = savedIds.Except(latestIds).Count();
+                return savedIdsMissingFromLatest == 0;
             }
             else
             {
-                ids1.Sort();
-                ids2.Sort();
-                return ids1.SequenceEqual(ids2);
+                savedIds.Sort();
+                latestIds.Sort();
+                return savedIds.SequenceEqual(latestIds);
             }
 
         }

@@ -135,22 +135,22 @@ namespace PriroBex.Core.Service
 
 		public async Task<StudentRoom> GetRoomAsync(string extId)
 		{
-			StudentRoomDTO api = await GatewayFactory.Instance.RoomBookingGateway.GetRoomAsync(extId);
-			return api?.ToStudentRoom();
+			StudentRoomDTO roomDto = await GatewayFactory.Instance.RoomBookingGateway.GetRoomAsync(extId);
+			return roomDto?.ToStudentRoom();
 		}
 
 		private async Task<GetLocationResult> GetLocationCachedAsync(int timeout, double cacheDelaySeconds)
 		{
-			bool crudeLocationBurningPermission = ServiceFactory.Instance.PermissionService.IsCrudeLocationEnabled();
-			bool foo1 = ServiceFactory.Instance.PermissionService.IsPreciseLocationEnabled();
-			bool didSucceed = crudeLocationBurningPermission || foo1;
+			bool isCrudeLocationEnabled = ServiceFactory.Instance.PermissionService.IsCrudeLocationEnabled();
+			bool isPreciseLocationEnabled = ServiceFactory.Instance.PermissionService.IsPreciseLocationEnabled();
+			bool didSucceed = isCrudeLocationEnabled || isPreciseLocationEnabled;
 
 			var now = DateTime.Now;
 
 			Location location = null;
 
 			string error = null;
-			if (crudeLocationBurningPermission || foo1)
+			if (isCrudeLocationEnabled || isPreciseLocationEnabled)
 			{
 				if (_LastLocation != null)
 				{
@@ -209,10 +209,10 @@ namespace PriroBex.Core.Service
 			var locator = CrossGeolocator.Current;
 			locator.DesiredAccuracy = isPreciseLocationPermissionEnabled ? 100 : 1000;
 			var sw = Stopwatch.StartNew();
-			Plugin.Geolocator.Abstractions.Position location;
+			Plugin.Geolocator.Abstractions.Position position;
 			try
 			{
-				location = await locator.GetPositionAsync(timeout, null, false);
+				position = await locator.GetPositionAsync(timeout, null, false);
 				sw.Stop();
 				ReportUtil.ReportLocationUsage("RoomBooking", true, sw.ElapsedMilliseconds, timeout);
 			}
@@ -221,15 +221,15 @@ namespace PriroBex.Core.Service
 				ReportUtil.ReportLocationUsage("RoomBooking", false, sw.ElapsedMilliseconds, timeout);
 				throw;
 			}
-			ServiceFactory.Instance.LogService.DLog($"Position lat/lon={0d.ToString(CultureInfo.InvariantCulture)},{0d.ToString(CultureInfo.InvariantCulture)} acc={location.Accuracy} took {sw.ElapsedMilliseconds}ms", LogTag.GENERAL);
-			return new PriroBex.Core.Model.Location(location.Latitude, location.Longitude);
+			ServiceFactory.Instance.LogService.DLog($"Position lat/lon={0d.ToString(CultureInfo.InvariantCulture)},{0d.ToString(CultureInfo.InvariantCulture)} acc={position.Accuracy} took {sw.ElapsedMilliseconds}ms", LogTag.GENERAL);
+			return new PriroBex.Core.Model.Location(position.Latitude, position.Longitude);
 		}
 
 		public async Task<StudentRoomBookingResult> BookAsync(string roomExtId, int? bookingId, DateTime start, DateTime end)
 		{
 			await ServiceFactory.Instance.ConnectivityService.CheckConnectivityAsync();
 
-			var a = new StudentRoomBookingDTO
+			var bookingDto = new StudentRoomBookingDTO
 			{
 				BookingId = bookingId, // If null, a new booking. If given, means: Update!
 				RoomExtId = roomExtId,
@@ -238,8 +238,8 @@ namespace PriroBex.Core.Service
 				Comment = ""
 			};
 
-			var api = await GatewayFactory.Instance.RoomBookingGateway.BookAsync(a);
-			var bookResult = api?.metadata?.customResult?.ToStudentRoomBookingResult();
+			var response = await GatewayFactory.Instance.RoomBookingGateway.BookAsync(bookingDto);
+			var bookResult = response?.metadata?.customResult?.ToStudentRoomBookingResult();
 			return bookResult;
 		}
 
@@ -247,14 +247,14 @@ namespace PriroBex.Core.Service
 		{
 			await ServiceFactory.Instance.ConnectivityService.CheckConnectivityAsync();
 
-			var a = new StudentRoomBookingDTO
+			var bookingDto = new StudentRoomBookingDTO
 			{
 				BookingId = bookingId,
 				RoomExtId = roomExtId
 			};
 
-			var api = await GatewayFactory.Instance.RoomBookingGateway.UnbookAsync(a);
-			var unbookResult = api?.metadata?.customResult?.ToStudentRoomUnbookingResult();
+			var response = await GatewayFactory.Instance.RoomBookingGateway.UnbookAsync(bookingDto);
+			var unbookResult = response?.metadata?.customResult?.ToStudentRoomUnbookingResult();
 			return unbookResult;
 		}
 

@@ -120,8 +120,8 @@ namespace PriroBex.Core.Service
 
 				if (usedStudentGroups != null) {
 					foreach (SchemaStudentGroupWithCourseEvents studentGroup in studentGroups) {
-						SchemaStudentGroupWithCourseEvents selectedCourseInSearchResult = usedStudentGroups.Where (ce => ce.ExtID.Equals (studentGroup.ExtID)).FirstOrDefault ();
-						studentGroup.Selected = selectedCourseInSearchResult != null && selectedCourseInSearchResult.Selected;
+						SchemaStudentGroupWithCourseEvents selectedGroup = usedStudentGroups.Where (ce => ce.ExtID.Equals (studentGroup.ExtID)).FirstOrDefault ();
+						studentGroup.Selected = selectedGroup != null && selectedGroup.Selected;
 						studentGroup.HalfSelected = allCourseEvents != null && allCourseEvents.Exists (c => c.IsStudentGroupSelectedOrImplicitelySelected (studentGroup));
 					}
 				}
@@ -346,13 +346,13 @@ namespace PriroBex.Core.Service
 				// instead, we can wait for a short while and then save all the selection/deselections in one server request
 				await Task.Delay (800);
 
-				var diff = await SaveMyCriteriaAsync (force: false);
+				var changed = await SaveMyCriteriaAsync (force: false);
 				// if there were changes, raise event
-				if (diff && MyCriteriaUpdated != null) {
+				if (changed && MyCriteriaUpdated != null) {
 					MyCriteriaUpdated.Invoke (this, null);
 				}
 
-				if (diff) {
+				if (changed) {
 					TryFetchUrl ();
 				}
 			} catch (Exception e) {
@@ -822,10 +822,10 @@ namespace PriroBex.Core.Service
 		{
 			var criterionCourseEvents = new List<SBCriterionCourseEventDTO> ();
 			bool subjectSelected = false;
-			bool groupSelectedFromAll = true;
+			bool allCoursesSelected = true;
 			if (studentGroupWithCourseEvents.CourseEvents != null) {
 				foreach (var courseEvent in studentGroupWithCourseEvents.CourseEvents) {
-					groupSelectedFromAll = groupSelectedFromAll && courseEvent.Selected;
+					allCoursesSelected = allCoursesSelected && courseEvent.Selected;
 					if (courseEvent.Selected) {
 						subjectSelected = true;
 						var criterionCourseEvent = new SBCriterionCourseEventDTO {
@@ -850,7 +850,7 @@ namespace PriroBex.Core.Service
 
 			// if all subjects are selected, ignore them, since the criterion contains a group
 			// so if all subjects are selected by default. This ensures correct behaviour also if new subjects are added later
-			if (groupSelectedFromAll) {
+			if (allCoursesSelected) {
 				criterionCourseEvents.Clear ();
 			}
 

@@ -13,11 +13,11 @@ namespace PriroBex.Core.Service
 		{
 		}
 
-		private static int cpt = 0;
+		private static int callCount = 0;
 
 		public override async Task<TALSaveSpecialNeedsResult> SaveSpecialNeedStudentIdsForEvent <T> (T talEvent, List<int> specialNeedStudentIds) {
 			TALSaveSpecialNeedsResult result = await base.SaveSpecialNeedStudentIdsForEvent<T>(talEvent, specialNeedStudentIds);
-			switch (TestTALService.cpt++ % 7) {
+			switch (TestTALService.callCount++ % 7) {
 			case 0:
 				result.ResultCode = TALSaveSpecialNeedsResultCode.Saved;
 				break; 

@@ -15,31 +15,31 @@ namespace PriroBex.Core.Service
 		private const string PendingUserTokensStorageKey = "se.evdevan.prirobex.student.PendingRevokeUserTokens";
 		private const string TokenSeparator = ",";
 
-		private SemaphoreSlim ToRevokeTokenStore = new SemaphoreSlim (1);
+		private SemaphoreSlim PendingTokensLock = new SemaphoreSlim (1);
 
 		public TokenRevokationService () {
 		}
 
 		public async Task RevokeTokenAsync (string usertoken) {
 			try{
-				await ToRevokeTokenStore.WaitAsync();
-				string rTokens = "";
+				await PendingTokensLock.WaitAsync();
+				string pendingTokens = "";
 				if (SecureStorage.Contains (PendingUserTokensStorageKey)) {
 					//ISecureStorage -> byte[]
-					var ut = SecureStorage.Retrieve (PendingUserTokensStorageKey); 
-					rTokens = System.Text.Encoding.UTF8.GetString (ut, 0, ut.Length);
+					var pendingTokenBytes = SecureStorage.Retrieve (PendingUserTokensStorageKey); 
+					pendingTokens = System.Text.Encoding.UTF8.GetString (pendingTokenBytes, 0, pendingTokenBytes.Length);
 				}
 
 				// Add token
-				if (string.IsNullOrWhiteSpace (rTokens)) {
-					rTokens = usertoken;
+				if (string.IsNullOrWhiteSpace (pendingTokens)) {
+					pendingTokens = usertoken;
 				} else {
-					rTokens = rTokens + TokenSeparator + usertoken;
+					pendingTokens = pendingTokens + TokenSeparator + usertoken;
 				}
-				byte[] rUserTokenByteArr = System.Text.Encoding.UTF8.GetBytes (rTokens);
+				byte[] rUserTokenByteArr = System.Text.Encoding.UTF8.GetBytes (pendingTokens);
 				SecureStorage.Store(PendingUserTokensStorageKey, rUserTokenByteArr);
 			}finally{
-				ToRevokeTokenStore.Release();
+				PendingTokensLock.Release();
 			}
 				PriroBex.Core.Util.TaskExtensions.Forget(TryRevokePendingTokens());
 		}
@@ -67,22 +67,22 @@ namespace PriroBex.Core.Service
 		private async Task<string> GetNextTokenToRevokeFromStorageAsync () {
 			string tokenToRevoke = null;
 			try{
-				await ToRevokeTokenStore.WaitAsync();
-				string rTokens = "";
+				await PendingTokensLock.WaitAsync();
+				string pendingTokens = "";
 				if (SecureStorage.Contains (PendingUserTokensStorageKey)) {
 					//ISecureStorage -> byte[]
-					var ut = SecureStorage.Retrieve (PendingUserTokensStorageKey); 
-					rTokens = System.Text.Encoding.UTF8.GetString (ut, 0, ut.Length);
+					var pendingTokenBytes = SecureStorage.Retrieve (PendingUserTokensStorageKey); 
+					pendingTokens = System.Text.Encoding.UTF8.GetString (pendingTokenBytes, 0, pendingTokenBytes.Length);
 
-					int index = rTokens.IndexOf (TokenSeparator);
+					int index = pendingTokens.IndexOf (TokenSeparator);
 					if (index >= 0) {
-						tokenToRevoke = rTokens.Substring (0, index);
-					} else if (!string.IsNullOrEmpty (rTokens)) {
-						tokenToRevoke = rTokens;
+						tokenToRevoke = pendingTokens.Substring (0, index);
+					} else if (!string.IsNullOrEmpty (pendingTokens)) {
+						tokenToRevoke = pendingTokens;
 					}
 				}
 			}finally{
-				ToRevokeTokenStore.Release();
+				PendingTokensLock.Release();
 			}
 			return tokenToRevoke;
 		}
@@ -90,23 +90,23 @@ namespace PriroBex.Core.Service
 		private async Task<bool> DidRevokeTokenAsync (string tokenToRevoke) {
 			bool hasMore = false;
 			try{
-				await ToRevokeTokenStore.WaitAsync();
-				string rTokens = "";
+				await PendingTokensLock.WaitAsync();
+				string pendingTokens = "";
 				if (SecureStorage.Contains (PendingUserTokensStorageKey)) {
 					//ISecureStorage -> byte[]
-					var ut = SecureStorage.Retrieve (PendingUserTokensStorageKey); 
-					rTokens = System.Text.Encoding.UTF8.GetString (ut, 0, ut.Length);
+					var pendingTokenBytes = SecureStorage.Retrieve (PendingUserTokensStorageKey); 
+					pendingTokens = System.Text.Encoding.UTF8.GetString (pendingTokenBytes, 0, pendingTokenBytes.Length);
 
-					var currentPendingTokens = rTokens.Split (new string[]{ TokenSeparator }, StringSplitOptions.RemoveEmptyEntries);
+					var currentPendingTokens = pendingTokens.Split (new string[]{ TokenSeparator }, StringSplitOptions.RemoveEmptyEntries);
 					var newPendingTokens = currentPendingTokens.Where (x => !x.Equals (tokenToRevoke));
 					ServiceFactory.Instance.LogService.DLog ("pendingTokens:" + currentPendingTokens.Length.ToString () + " , newPendingTokens: " + newPendingTokens.Count().ToString(), LogTag.SECURITY);
 					hasMore = newPendingTokens.Count () > 0;
-					rTokens = string.Join (TokenSeparator, newPendingTokens);
-					ut = System.Text.Encoding.UTF8.GetBytes (rTokens);
-					SecureStorage.Store(PendingUserTokensStorageKey, ut);
+					pendingTokens = string.Join (TokenSeparator, newPendingTokens);
+					pendingTokenBytes = System.Text.Encoding.UTF8.GetBytes (pendingTokens);
+					SecureStorage.Store(PendingUserTokensStorageKey, pendingTokenBytes);
 				}
 			}finally{
-				ToRevokeTokenStore.Release();
+				PendingTokensLock.Release();
 			}
 			return hasMore;
 		}

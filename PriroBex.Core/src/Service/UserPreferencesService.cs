@@ -63,13 +63,13 @@ namespace PriroBex.Core.Service {
 		}
 
 		public CultureInfo GetPreferedLanguageCulture() {
-			string swedishName = this.GetObjectForKey ("PreferedLanguage") as string;
-			return swedishName != null ? new CultureInfo (swedishName) : null;
+			string cultureInfoName = this.GetObjectForKey ("PreferedLanguage") as string;
+			return cultureInfoName != null ? new CultureInfo (cultureInfoName) : null;
 		}
 
 		public IUserPreferencesService SetPreferedLanguageCulture(CultureInfo preferedLanguageCulture) {
-			string swedishName = preferedLanguageCulture.Name;
-			this.SetObjectForKey ("PreferedLanguage", swedishName);
+			string cultureInfoName = preferedLanguageCulture.Name;
+			this.SetObjectForKey ("PreferedLanguage", cultureInfoName);
 			return this;
 		}
 

@@ -161,17 +161,17 @@ namespace PriroBex.Core.Util
                 throw new ArgumentNullException("inputs");
             }
             var builder = new StringBuilder();
-            var seperator = "";
+            var separator = "";
             // Pairs are written in the dictionary's enumeration order and joined by "&". For
             // example, {a:"1", b:"x y"} gives "a=1&b=x%20y". A null key or value throws from
             // EncodeString.
             foreach (var i in inputs)
             {
-                builder.Append(seperator);
+                builder.Append(separator);
                 builder.Append(EncodeString(i.Key));
                 builder.Append("=");
                 builder.Append(EncodeString(i.Value));
-                seperator = "&";
+                separator = "&";
             }
             return builder.ToString();
         }
