@@ -47,7 +47,7 @@ namespace PriroBex.Droid
 		public void ClearWebViewCaches() {
 			WebView webkit = new WebView(MainActivity.Instance);
 			webkit.ClearCache(true);
-			if ((int)Build.VERSION.SdkInt >= 21) {
+			if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Lollipop) {
 				CookieManager.Instance.RemoveAllCookies(null);
 			} else {
 				CookieManager.Instance.RemoveAllCookie();
@@ -90,9 +90,7 @@ namespace PriroBex.Droid
 		}
 
         public double GetPixelSize(double pointSize) {
-			var activity = CurrentActivity;
-			var resources = activity.Resources;
-    		return TypedValue.ApplyDimension(ComplexUnitType.Dip, (float) pointSize, resources.DisplayMetrics);
+    		return TypedValue.ApplyDimension(ComplexUnitType.Dip, (float) pointSize, CurrentActivity.Resources.DisplayMetrics);
         }
 
         public double? GetUserPrefFontScale() {
@@ -120,7 +118,7 @@ namespace PriroBex.Droid
             }
 
             string targetFolder;
-            if ((int)Build.VERSION.SdkInt >= 19) {
+            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Kitkat) {
                 // API >= the 19 KITKAT version
                 targetFolder = Environment.DirectoryDocuments;
 

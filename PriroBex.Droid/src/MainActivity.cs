@@ -79,7 +79,7 @@ namespace PriroBex.Droid
         {
             _CheckLocationMessages = messages;
 
-            var locationManager = (LocationManager)GetSystemService("location");
+            var locationManager = (LocationManager)GetSystemService(Context.LocationService);
 
             var gps_enabled = false;
             var network_enabled = false;

@@ -54,7 +54,7 @@ namespace PriroBex.Droid
                 return false;
             }
 
-            if (!((int)Android.OS.Build.VERSION.SdkInt >= 23))
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
             {
                 return true;
             }

@@ -14,8 +14,7 @@ namespace PriroBex.Droid.Presentation.CustomViews
 			base.OnElementChanged (args);
 			if ((Control != null) && (args.NewElement != null))
 			{
-				var bootomLine = Control;
-				bootomLine.Gravity = Android.Views.GravityFlags.Right;
+				Control.Gravity = Android.Views.GravityFlags.Right;
 			}
 
 		}

@@ -133,14 +133,14 @@ namespace PriroBex.Droid.Presentation.Maps
                     .ToDictionary(kv => kv.Key, kv => kv.Value as LMLiveBusViewModel);
 
                 // grab live buses
-                var busStops = LiveBusPoints;
+                var liveBuses = LiveBusPoints;
 
                 foreach (var kv in currentBusMarkers)
                 {
                     var marker = kv.Key;
                     var point = kv.Value;
 
-                    var bus = busStops.FirstOrDefault(p => p.PointId == point.PointId);
+                    var bus = liveBuses.FirstOrDefault(p => p.PointId == point.PointId);
                     if (bus == null)
                     {
                         marker.Remove();
@@ -155,7 +155,7 @@ namespace PriroBex.Droid.Presentation.Maps
 
                 //capture points that are not drawn on the map
                 var currentMarkerPointIds = currentBusMarkers.Values.Select(p => p.PointId).ToList();
-                foreach (var point in busStops.Where(p => !currentMarkerPointIds.Contains(p.PointId)).ToList())
+                foreach (var point in liveBuses.Where(p => !currentMarkerPointIds.Contains(p.PointId)).ToList())
                 {
                     AddPoint(googleMap, point);
                 }

@@ -57,7 +57,6 @@ namespace PriroBex.Droid.Presentation.Maps
 
 		public LMPointViewModel GetPoint(Android.Gms.Maps.Model.Marker marker)
 		{
-			LMPointViewModel result = null;
 			lock (ReadWriteLock)
 			{
 				foreach (KeyValuePair<Android.Gms.Maps.Model.Marker, LMPointViewModel> item in _MarkerPointDictionary)
@@ -67,7 +66,7 @@ namespace PriroBex.Droid.Presentation.Maps
 						return item.Value;
 					}
 				}
-				return result;
+				return null;
 			}
 		}
 
@@ -395,32 +394,32 @@ namespace PriroBex.Droid.Presentation.Maps
 		/// <summary>
 		/// Called when a pin is tapped.
 		/// </summary>
-		public void OnMarkerClick(Android.Gms.Maps.Model.Marker m, CustomMap formsMap, out bool stop)
+		public void OnMarkerClick(Android.Gms.Maps.Model.Marker marker, CustomMap formsMap, out bool isHandled)
 		{
-			stop = false;
+			isHandled = false;
 
-			LMPointViewModel point = GetPoint(m);
+			LMPointViewModel point = GetPoint(marker);
 			// if a building has a subtitle, the subtitle is shown in the info window.
 			bool withInfoIcon = point != null && point.IsBuilding && !string.IsNullOrWhiteSpace(point.Subtitle);
 
 			if (point != null && point.IsBuildingWithoutDescription && !withInfoIcon)
 			{
-				stop = true;
+				isHandled = true;
 			}
 		}
 
 		/// <summary>
 		/// Called when the info window of a pin is tapped.
 		/// </summary>
-		public void OnInfoWindowClick(object sender, Android.Gms.Maps.GoogleMap.InfoWindowClickEventArgs e, CustomMap formsMap, out bool stop)
+		public void OnInfoWindowClick(object sender, Android.Gms.Maps.GoogleMap.InfoWindowClickEventArgs e, CustomMap formsMap, out bool isHandled)
 		{
-			stop = false;
+			isHandled = false;
 			LMPointViewModel point = GetPoint(e.Marker);
 			if (point != null)
 			{
 				// signal to the map that the info button of the point has been tapped.
 				formsMap.OnPointInfoButtonTapped(point);
-				stop = true;
+				isHandled = true;
 			}
 		}
 
@@ -454,7 +453,6 @@ namespace PriroBex.Droid.Presentation.Maps
 
 			float textPaddingPx = TypedValue.ApplyDimension(
 				ComplexUnitType.Dip, paddingDp, resources.DisplayMetrics);
-			float paddingPx = textPaddingPx / 2;
 
 
 			float leftRightPaddingPx = textPaddingPx;
@@ -477,9 +475,9 @@ namespace PriroBex.Droid.Presentation.Maps
 				Alpha = 232
 			};
 
-			float textDescent = -textPaint.Ascent();
+			float textAscent = -textPaint.Ascent();
 			float textWidth = textPaint.MeasureText(text);
-			float textHeight = textDescent + textPaint.Descent();
+			float textHeight = textAscent + textPaint.Descent();
 
 			int bgWidthInt = (int)(leftRightPaddingPx + textWidth + infoIconToTextMarginPx + infoIconWidthDimensionPx + leftRightPaddingPx + 0.5f);
 			int bgHeightInt = (int)(topPaddingPx + System.Math.Max(textHeight, infoIconDimensionPx) + bottomPaddingPx + 0.5f);
@@ -489,13 +487,12 @@ namespace PriroBex.Droid.Presentation.Maps
 			var canvas = new Canvas(image);
 			{
 				canvas.DrawRoundRect(new RectF(0, 0, bgWidthInt, bgHeightInt), textPaddingPx, textPaddingPx, bgPaint);
-				canvas.DrawText(text, leftRightPaddingPx, (textDescent) + topPaddingPx + System.Math.Max(0, (infoIconDimensionPx - textHeight) / 2), textPaint);
+				canvas.DrawText(text, leftRightPaddingPx, (textAscent) + topPaddingPx + System.Math.Max(0, (infoIconDimensionPx - textHeight) / 2), textPaint);
 				if (withInfoIcon)
 				{
-					Bitmap image2 = InfoIconBitmap;
 					Paint infoPaint = new Paint() { AntiAlias = true, Alpha = 232 };
 					infoPaint.SetColorFilter(new LightingColorFilter(0, Color.White.ToArgb()));
-					canvas.DrawBitmap(image2, leftRightPaddingPx + textWidth + infoIconToTextMarginPx, topPaddingPx + System.Math.Max(0, (textHeight - infoIconDimensionPx) / 2), infoPaint);
+					canvas.DrawBitmap(InfoIconBitmap, leftRightPaddingPx + textWidth + infoIconToTextMarginPx, topPaddingPx + System.Math.Max(0, (textHeight - infoIconDimensionPx) / 2), infoPaint);
 				}
 			}
 			return image;

@@ -190,8 +190,8 @@ namespace PriroBex.Droid.Presentation.Maps
 
         public Android.Views.View GetInfoContents(Marker marker)
         {
-            var infoWindow = Android.App.Application.Context.GetSystemService(Context.LayoutInflaterService) as LayoutInflater;
-            if (infoWindow != null)
+            var inflater = Android.App.Application.Context.GetSystemService(Context.LayoutInflaterService) as LayoutInflater;
+            if (inflater != null)
             {
                 Android.Views.View view = null;
                 foreach (var mapLayer in MapLayers)

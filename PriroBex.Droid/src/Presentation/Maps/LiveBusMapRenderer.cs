@@ -163,9 +163,9 @@ namespace PriroBex.Droid.Presentation.Maps
 
         public bool OnMarkerClick (Marker marker)
         {
-            var stop = false;
-            BusLayer.OnMarkerClick(marker, _FormsMap, out stop);
-            if (stop)
+            var isHandled = false;
+            BusLayer.OnMarkerClick(marker, _FormsMap, out isHandled);
+            if (isHandled)
                 return true;
 
             return false;
@@ -194,8 +194,8 @@ namespace PriroBex.Droid.Presentation.Maps
 
         void OnInfoWindowClick(object sender, GoogleMap.InfoWindowClickEventArgs e)
         {
-            var stop = false;
-            BusLayer.OnInfoWindowClick(sender, e, _FormsMap, out stop);
+            var isHandled = false;
+            BusLayer.OnInfoWindowClick(sender, e, _FormsMap, out isHandled);
         }
 
         void OnMyLocationChange(object sender, GoogleMap.MyLocationChangeEventArgs eventArgs)
