@@ -72,15 +72,13 @@ namespace Evdevan.Ostgo.Client
         public List<OstgoLineStop> OstgoGetLineStops(string routeLinkKey)
         {
             var url = string.Format(OstgoGetLineStopsUrlFormat, routeLinkKey);
-            var result = GetJsonData<List<OstgoLineStop>>(url);
-            return result;
+            return GetJsonData<List<OstgoLineStop>>(url);
         }
 
         public async Task<List<OstgoLineStop>> OstgoGetLineStopsAsync(string routeLinkKey)
         {
             var url = string.Format(OstgoGetLineStopsUrlFormat, routeLinkKey);
-            var data = await GetJsonDataAsync<List<OstgoLineStop>>(url);
-            return data;
+            return await GetJsonDataAsync<List<OstgoLineStop>>(url);
 
         }
 

@@ -16,8 +16,7 @@ namespace PriroBex.Core.Gateway
             {
                 var javascriptResult = await AppProxyHttpClient.Instance.PerformGetAsync("campusbuss/v2/buses", 12);
                 var result = JsonConvert.DeserializeObject<GenericRestResponseDTO<LiveBusesDTO, CampusbussV2Result>>(javascriptResult);
-                var r = result.results?.FirstOrDefault();
-                return r;
+                return result.results?.FirstOrDefault();
             });
         }
 
@@ -27,8 +26,7 @@ namespace PriroBex.Core.Gateway
             {
                 var javascriptResult = await AppProxyHttpClient.Instance.PerformGetAsync("campusbuss/v2/timetable", 12);
                 var result = JsonConvert.DeserializeObject<GenericRestResponseDTO<TimeTableDTO, CampusbussV2Result>>(javascriptResult);
-                var r = result.results?.FirstOrDefault();
-                return r;
+                return result.results?.FirstOrDefault();
             });
         }
     }

@@ -13,8 +13,7 @@ namespace PriroBex.Core.Gateway
         public async Task<GenericRestResponseDTO<CourseEvaluationDTO, GetCourseEvaluationsResult>> GetCourseEvaluationsAsync()
         {
             var json = await AppProxyHttpClient.Instance.PerformGetAsync("courseEvaluations/v1/evaluations", 12, 0);
-            var response = JsonConvert.DeserializeObject<GenericRestResponseDTO<CourseEvaluationDTO, GetCourseEvaluationsResult>>(json);
-            return response;
+            return JsonConvert.DeserializeObject<GenericRestResponseDTO<CourseEvaluationDTO, GetCourseEvaluationsResult>>(json);
         }
 	}
 }

@@ -34,12 +34,11 @@ namespace PriroBex.Core.Gateway
                 {
                     throw e;
                 }
-                HttpClientException unauthorizedException = e;
 
                 // Proceed with 401 unauthorized processing
                 if (!await ServiceFactory.Instance.AuthenticationService.InvalidateLogonTokenAsync())
                 {
-                    throw unauthorizedException;
+                    throw e;
                 }
             }
 

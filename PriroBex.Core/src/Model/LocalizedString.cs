@@ -12,8 +12,7 @@ namespace PriroBex.Core.Model
 		{
 			get
 			{
-				var result = LocUtil.LocaleString(sv, en);
-				return result;
+				return LocUtil.LocaleString(sv, en);
 			}
 		}
 

@@ -304,13 +304,12 @@ namespace PriroBex.Core.Service
         /// <returns>The closest bus stop.</returns>
         public async Task<Tuple<CampusbussStop, bool>> FindClosestBusStopBasedSelectedBusStopAndOnLocationAsync (CampusbussStop lastSelectedBusStop, bool isRetry)
         {
-            var selectedBusStop = lastSelectedBusStop;
-            return await FindClosestBusStopBasedSelectedBusStopAndOnLocationInternalAsync (() => selectedBusStop, () => lastSelectedBusStop, () => {
-                var to = (selectedBusStop != null) ? Device.OnPlatform<int> (2500, 4000, 4000) : Device.OnPlatform<int> (3500, 5000, 5000);
+            return await FindClosestBusStopBasedSelectedBusStopAndOnLocationInternalAsync (() => lastSelectedBusStop, () => lastSelectedBusStop, () => {
+                var timeout = (lastSelectedBusStop != null) ? Device.OnPlatform<int> (2500, 4000, 4000) : Device.OnPlatform<int> (3500, 5000, 5000);
                 if (isRetry) {
-                    to = 3 * to;
+                    timeout = 3 * timeout;
                 }
-                return to;
+                return timeout;
             }, null, CampusbussCacheDelaySeconds);
         }
 

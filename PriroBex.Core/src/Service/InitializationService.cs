@@ -12,8 +12,7 @@ namespace PriroBex.Core.Service
 
         public void Init()
         {
-            Task task = InitAsync();
-            task.Forget();
+            InitAsync().Forget();
         }
 
         public async Task LaunchInitLoggedInAsync()

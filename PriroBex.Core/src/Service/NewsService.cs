@@ -24,8 +24,6 @@ namespace PriroBex.Core.Service
 
         private List<NewsDTO> FilterNews(List<NewsDTO> newsList, NewsUserData newsUserData)
         {
-            var now = DateTime.UtcNow;
-
             return newsList
                 .Where(n => !newsUserData.IgnoreNews.Contains(n.Guid))
                 .Where(n => n.IsActualNews())

@@ -61,7 +61,6 @@ namespace PriroBex.Core.Service
 			foreach (var campus in filter.FilteredCampuses)
 			{
 				var buildingInCampus = config.Buildings.Where(b => b.CampusName == campus);
-				var campusInBuilding = campus;
 				if (buildingInCampus.Any(b => buildings.Contains(b.Name)))
 				{
 					if (!buildingInCampus.All(b => buildings.Contains(b.Name)))
@@ -69,7 +68,7 @@ namespace PriroBex.Core.Service
 						continue;
 					}
 				}
-				campusesFullyMatched.Add(campusInBuilding);
+				campusesFullyMatched.Add(campus);
 			}
 
 			string dayFilter = null;

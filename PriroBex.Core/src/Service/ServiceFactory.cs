@@ -213,8 +213,7 @@ namespace PriroBex.Core.Service
         public LocalizationService LocalizationService {
             get {
                 if (this._LocalizationService == null) {
-                    ILocalizationService ils = DependencyService.Get<ILocalizationService>();
-                    this._LocalizationService = new LocalizationService(ils);
+                    this._LocalizationService = new LocalizationService(DependencyService.Get<ILocalizationService>());
                 }
                 return this._LocalizationService;
             }
