@@ -2,6 +2,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
+using PriroBex.Core.Service;
 using Xunit;
 
 namespace PriroBex.Tests
@@ -55,7 +56,7 @@ namespace PriroBex.Tests
             {
                 host.Tap("Log in");
                 var userToken = (string)JObject.Parse(File.ReadAllText(Path.Combine(host.DataFolder, "shared_prefs", "SPrirobex.json")))
-                    ["se.evdevan.prirobex.student.UserToken"];
+                    [AuthenticationService.UserTokenStorageKey];
 
                 Assert.Contains("Are you sure you want to log out?", host.Tap("Log out"));
                 var home = host.Do("answer 1");
@@ -71,7 +72,7 @@ namespace PriroBex.Tests
                 var folder = host.DataFolder + "-refused";
                 Directory.CreateDirectory(Path.Combine(folder, "shared_prefs"));
                 File.WriteAllText(Path.Combine(folder, "shared_prefs", "SPrirobex.json"),
-                    new JObject { ["se.evdevan.prirobex.student.UserToken"] = userToken }.ToString());
+                    new JObject { [AuthenticationService.UserTokenStorageKey] = userToken }.ToString());
                 using (var again = new HostSession(_Backend, folder))
                 {
                     Assert.Contains("You have been logged out.", again.Screen);

@@ -28,7 +28,7 @@ namespace PriroBex.Core.Model
 
         public TALEvent ():base()
         {
-            _ttl = 180;  // Three minutes TTL
+            _ttl = TALEventTTL;  // Three minutes TTL
 
         }
         public string TimeFrom { get; set; }

@@ -9,7 +9,7 @@ namespace PriroBex.Core.Model
 
 		public TALEventPreBooking()
 		{
-			_ttl = 180;
+			_ttl = TALEventTTL;
 		}
 	}
 }

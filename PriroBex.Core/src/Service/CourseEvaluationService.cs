@@ -114,7 +114,7 @@ namespace PriroBex.Core.Service
             var dismissDaysConfig = (await ServiceFactory.Instance.ConfigService.GetCourseEvaluationConfigAsync())?.DismissWarningTimeoutDays;
             await DAOFactory.Instance.CourseEvaluationDao.SaveDismissCourseEvaluationsWarning(new CourseEvaluationWarningDismiss
             {
-                SilenceUntil = DateTime.UtcNow.AddDays((dismissDaysConfig != null && dismissDaysConfig > 0) ? (int)dismissDaysConfig : 7).ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ssK", CultureInfo.InvariantCulture)
+                SilenceUntil = DateTime.UtcNow.AddDays((dismissDaysConfig != null && dismissDaysConfig > 0) ? (int)dismissDaysConfig : 7).ToString(CourseEvaluationWarningDismiss.DateTimeFormat, CultureInfo.InvariantCulture)
             });
         }
 
@@ -123,7 +123,7 @@ namespace PriroBex.Core.Service
             var warningString = (await DAOFactory.Instance.CourseEvaluationDao.GetDismissCourseEvaluationsWarning())?.SilenceUntil;
             
             DateTime dateTime;
-            if (warningString != null && DateTime.TryParseExact(warningString, "yyyy'-'MM'-'dd'T'HH':'mm':'ssK", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out dateTime))
+            if (warningString != null && DateTime.TryParseExact(warningString, CourseEvaluationWarningDismiss.DateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out dateTime))
             {
                 return dateTime;
             }

@@ -120,7 +120,7 @@ namespace PriroBex.Core.Util
 			{
 				try
 				{
-					return DateTime.ParseExact(dateTimeString, "yyyy'-'MM'-'dd'T'HH':'mm':'ss", CultureInfo.InvariantCulture);
+					return DateTime.ParseExact(dateTimeString, Evdevan.Ostgo.Model.OstgoConstants.DateTimeFormat, CultureInfo.InvariantCulture);
 
 				}
 				catch (FormatException) { /* Ignore exception. */ }
