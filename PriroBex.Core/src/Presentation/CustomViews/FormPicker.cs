@@ -6,15 +6,7 @@ namespace PriroBex.Core.Presentation.CustomViews
     {
         public FormPicker ()
         {
+            HorizontalTextAlignment = TextAlignment.End;
         }
-
-        public TextAlignment HorizontalTextAlignment
-        {
-            get { return (TextAlignment)GetValue(HorizontalTextAlignmentProperty); }
-            set { SetValue(HorizontalTextAlignmentProperty, value); }
-        }
-
-        public static readonly BindableProperty HorizontalTextAlignmentProperty =
-            BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(FormPicker), TextAlignment.End);
     }
 }
