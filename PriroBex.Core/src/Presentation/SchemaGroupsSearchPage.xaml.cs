@@ -20,7 +20,7 @@ namespace PriroBex.Core.Presentation
         bool _LoadingMore;
         bool _HasMore;
         long _LoadedPages;
-        int _SearchVersion;
+        int _SearchGeneration;
         private const long PageSize = 20;
 
         public SchemaGroupsSearchPage()
@@ -188,7 +188,7 @@ namespace PriroBex.Core.Presentation
         async Task PerformSearchAsync(string searchTerm)
         {
             _CurrentSearchTerm = searchTerm;
-            _SearchVersion++;
+            _SearchGeneration++;
             ChangeVisibleView(VisibleView.LoadingView);
 
             Exception fault = null;
@@ -263,13 +263,13 @@ namespace PriroBex.Core.Presentation
             // remove load more entry from collection
             _StudentGroupCollection.RemoveAt(previousCount - 1);
 
-            var version = _SearchVersion;
+            var generation = _SearchGeneration;
 
             try
             {
                 var offset = _LoadedPages * PageSize;
                 var collection = await Controller.SearchStudentGroups(_CurrentSearchTerm, offset, PageSize);
-                if (version != _SearchVersion)
+                if (generation != _SearchGeneration)
                 {
                     _LoadingMore = false;
                     return;
@@ -282,7 +282,7 @@ namespace PriroBex.Core.Presentation
             {
                 HttpUtil.HandleExceptionAfterHttpRequest(e);
 
-                if (version != _SearchVersion)
+                if (generation != _SearchGeneration)
                 {
                     _LoadingMore = false;
                     return;
