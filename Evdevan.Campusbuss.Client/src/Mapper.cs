@@ -77,7 +77,11 @@ namespace Evdevan.Campusbuss.Client
             var campusbussBusStops = new List<CBRouteBusStop>();
             foreach (var ostgoLineStop in ostgoLineStops)
             {
-                campusbussBusStops.Add(Map(ostgoLineStop));
+                var campusbussBusStop = Map(ostgoLineStop);
+                if (campusbussBusStop != null)
+                {
+                    campusbussBusStops.Add(campusbussBusStop);
+                }
             }
 
             return new CBRoute()

@@ -49,6 +49,7 @@ namespace PriroBex.Tests
             var stops = JsonConvert.DeserializeObject<List<OstgoLineStop>>(@"[
               { ""Place"": { ""Id"": 7, ""PlaceName"": ""Universitetet"", ""Ll"": [58.4, 15.57] }, ""DepDateTime"": ""2026-12-18T10:05:00"",
                 ""OgtTimeUntilDeparture"": ""<span>now</span>"", ""RealTime"": [ { ""DepTimeDeviation"": -1 } ] },
+              { ""DepDateTime"": ""2026-12-18T10:12:00"" },
               { ""Place"": { ""Id"": 8, ""PlaceName"": ""Resecentrum"" }, ""DepDateTime"": ""2026-12-18T10:20:00"", ""OgtTimeUntilDeparture"": """" }
             ]");
 
